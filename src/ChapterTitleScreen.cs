@@ -183,7 +183,7 @@ public class ChapterTitleScreen : MonoBehaviour
 
     private void BackEvent()
     {
-        GameManager.instance.SwitchTo(EnumScreens.CHAPTERS, 0);
+        GameManager.instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS, 0);
     }
 
 
@@ -258,7 +258,7 @@ public class ChapterTitleScreen : MonoBehaviour
                 {
                     // Either popup button returns to the chapter list. Button 1 also opens the
                     // bank.
-                    GameManager.instance.SwitchTo(EnumScreens.CHAPTERS, 0);
+                    GameManager.instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS, 0);
                     if (btnResult == 1)
                     {
                         MenuScreen.instance.BankClickEvent();
@@ -439,7 +439,7 @@ public class ChapterTitleScreen : MonoBehaviour
         // happens.
         if (this.gameObject.activeSelf)
         {
-            GameManager.instance.SwitchTo(EnumScreens.CHAPTER_STATS, currentChapterId);
+            GameManager.instance.SwitchTo(GameManager.GAMESTATE_INGAMEPLAY, currentChapterId);
         }
     }
 }

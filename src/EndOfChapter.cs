@@ -152,7 +152,7 @@ public class EndOfChapter : MonoBehaviour
             score = 0;
 
             SetState(EOC_STATE_AFTER_RANK);
-            SendRequestLike(1);
+            SendRequestLike(0);
 
             this.likeResultNo.transform.DOLocalMoveX(0.0f, 1.0f);
 
@@ -222,7 +222,7 @@ public class EndOfChapter : MonoBehaviour
     {
         if (buttonsEnabled)
         {
-            GameManager.instance.SwitchTo(EnumScreens.CHAPTERS, 0);
+            GameManager.instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS, 0);
         }
     }
 
@@ -230,7 +230,7 @@ public class EndOfChapter : MonoBehaviour
     {
         if (buttonsEnabled)
         {
-            GameManager.instance.SwitchTo(EnumScreens.CHAPTERS_DETAILS, nextChapterValue);
+            GameManager.instance.SwitchTo(GameManager.GAMESTATE_CHAPTER_TITLE, nextChapterValue);
         }
     }
 }

@@ -437,7 +437,7 @@ public class FreeApScreen : MonoBehaviour {
 
     ClientServerManager.SendServerCall<string>(currentRequest, response => {
       try {
-        RandomChestResponse.Timer.RootObject json = JsonUtility.FromJson<RandomChestResponse.Timer.RootObject>(
+        DailyRewardResponse.Timer.RootObject json = JsonUtility.FromJson<DailyRewardResponse.Timer.RootObject>(
           response);
 
         if (GameManager.instance.Response_IsLoggedOut(json)) {

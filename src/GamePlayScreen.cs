@@ -803,7 +803,7 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
         {
             PopupScreen.instance.DisplayPopupClickEvent(LocalizationManager.SharedInstance.GetValueForKey("ALERT_ERRORS_TITLE", false), LocalizationManager.SharedInstance.GetValueForKey("ERROR_OUT_OF_PA", false), (int btnResult) =>
             {
-                GameManager.instance.SwitchTo(GameManager.AppScreens.DESKTOP);
+                GameManager.instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS);
                 if (btnResult == 1)
                 {
                     MenuScreen.instance.BankClickEvent();
@@ -1874,7 +1874,7 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
     /// </summary>
     private void BackEvent()
     {
-        GameManager.instance.SwitchTo(GameManager.AppScreens.DESKTOP);
+        GameManager.instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS);
     }
 
     /// <summary>

@@ -147,7 +147,7 @@ public class LoginScreen : MonoBehaviour
                 if (GameManager.instance.getGameData().SetLoggedState(responseResult))
                 {
                     GameManager.instance.LoadOurGamesAndPictureData();
-                    GameManager.instance.SwitchTo((int)GameManager.GameScreen.MainScreen);
+                    GameManager.instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS);
                     EnableDisableObject(false);
 
                     // Clearing the fields keeps the typed credentials from still being there the
@@ -252,7 +252,7 @@ public class LoginScreen : MonoBehaviour
                 if (GameManager.instance.getGameData().SetLoggedState(responseResult))
                 {
                     GameManager.instance.LoadOurGamesAndPictureData();
-                    GameManager.instance.SwitchTo((int)GameManager.GameScreen.MainScreen);
+                    GameManager.instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS);
                     EnableDisableObject(false);
 
                     PopupScreen.instance.DisplayPopupClickEvent(

@@ -370,7 +370,7 @@ public class MyAccountScreen : MonoBehaviour
         GameManager.instance.getGameData().ResetPersistentUser(false);
         FBManager.SharedInstance.LogoutUser();
         ActionEvents.LogoutPlayer();
-        GameManager.instance.SwitchTo((int)GameManager.GameScreen.LoadingScreen);
+        GameManager.instance.SwitchTo(GameManager.GAMESTATE_SPLASH);
     }
    
 

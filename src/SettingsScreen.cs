@@ -138,7 +138,7 @@ public class SettingsScreen : MonoBehaviour {
         // Each screen subscribed to this broadcast hides itself, this panel included.
         ActionEvents.LogoutPlayer();
 
-        GameManager.instance.SwitchTo(GameManager.Screens.Splash);
+        GameManager.instance.SwitchTo(GameManager.GAMESTATE_SPLASH);
     }
 
 

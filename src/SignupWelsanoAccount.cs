@@ -264,7 +264,7 @@ public class SignupWelsanoAccount : MonoBehaviour {
                     GameManager.instance.getGameData().UpdateEnergyInfo(curResponse.session.avatar.energy_daily, curResponse.session.avatar.energy_premium);
                     GameManager.instance.UpdateSessionAdsData(curResponse.session.ads);
 
-                    GameManager.instance.SwitchTo(GameManager.Screens.Chapter);
+                    GameManager.instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS);
                     EnableDisableObject(false);
 
                     PopupScreen.instance.DisplayPopupClickEvent("", LocalizationManager.SharedInstance.GetValueForKey("ACCOUNT_REGISTERED_SUCCESS"), this, hideSignupScreen: true);

@@ -84,11 +84,11 @@ public class SplashScreen : MonoBehaviour {
         EnableDisableObject(false);
 
         if (GameManager.instance.getGameData().IsUserPersisted()) {
-            GameManager.instance.SwitchTo(GameManager.Screens.Chapter);
+            GameManager.instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS);
         }
         else {
             SocialManager.SharedInstance.AuthenticateUser();
-            GameManager.instance.SwitchTo(GameManager.Screens.Menu);
+            GameManager.instance.SwitchTo(GameManager.GAMESTATE_TITLE);
         }
     }
 

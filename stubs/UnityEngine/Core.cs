@@ -228,6 +228,7 @@ namespace UnityEngine
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
         public Component GetComponent(Type t) { return components.FirstOrDefault(t.IsInstanceOfType); }
         public T GetComponentInChildren<T>() { return transform.GetComponentInChildren<T>(); }
+        public T[] GetComponentsInChildren<T>() { return transform.GetComponentsInChildren<T>(); }
 
         public static GameObject Find(string name) { return All.FirstOrDefault(g => g.name == name && g.activeInHierarchy); }
         public static GameObject FindGameObjectWithTag(string tag) { return All.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }

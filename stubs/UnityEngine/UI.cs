@@ -52,6 +52,8 @@ namespace UnityEngine.UI
         public bool raycastTarget = true;
         public Material material;
         public RectTransform rectTransform { get { return transform as RectTransform; } }
+        public readonly CanvasRenderer canvasRenderer = new CanvasRenderer();
+        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { canvasRenderer.SetAlpha(alpha); }
     }
 
     public class Image : Graphic

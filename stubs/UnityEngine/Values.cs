@@ -83,6 +83,9 @@ namespace UnityEngine
     {
         public byte[] bytes;
         public Texture2D(int w, int h) { width = w; height = h; }
+        public Texture2D(int w, int h, TextureFormat f, bool mipmap) : this(w, h) { }
+        public void ReadPixels(Rect r, int x, int y, bool mipmap) { }
+        public void Apply() { }
         /// <summary>Reads the size from a PNG header; other data keeps the given size.</summary>
         public bool LoadImage(byte[] data)
         {
@@ -113,6 +116,8 @@ namespace UnityEngine
     public class Material : Object
     {
         public Shader shader;
+        public HideFlags hideFlags;
+        public void SetVector(string n, Vector4 v) { }
         public Material(Shader s) { shader = s; }
         public void SetFloat(string n, float v) { }
     }
@@ -159,7 +164,9 @@ namespace UnityEngine
     {
         public RuntimeAnimatorController runtimeAnimatorController;
         public void SetTrigger(string n) { }
-        public void SetBool(string n, bool v) { }
+        readonly System.Collections.Generic.Dictionary<string, bool> bools = new System.Collections.Generic.Dictionary<string, bool>();
+        public void SetBool(string n, bool v) { bools[n] = v; }
+        public bool GetBool(string n) { return bools.TryGetValue(n, out var v) && v; }
         public void Play(string n) { }
     }
     public class RuntimeAnimatorController : Object { }
@@ -182,4 +189,37 @@ namespace UnityEngine
         public void Dispose() { }
     }
     public class AndroidJavaClass : AndroidJavaObject { public AndroidJavaClass(string cls) { } }
+}
+
+namespace UnityEngine
+{
+    // Rendering stand-ins: nothing is drawn, textures keep their sizes.
+    public enum HideFlags { None, HideAndDontSave }
+    public enum FilterMode { Point, Bilinear }
+    public enum TextureFormat { ARGB32, RGBA32 }
+    public enum RenderTextureFormat { Default }
+
+    public struct Vector4
+    {
+        public float x, y, z, w;
+        public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+    }
+
+    public class RenderTexture : Texture
+    {
+        public static RenderTexture active;
+        public FilterMode filterMode;
+        public RenderTextureFormat format;
+        public RenderTexture(int w, int h, int depth) { width = w; height = h; }
+        public static RenderTexture GetTemporary(int w, int h, int depth, RenderTextureFormat f) { return new RenderTexture(w, h, depth); }
+        public static void ReleaseTemporary(RenderTexture t) { }
+    }
+
+    public static class Graphics
+    {
+        public static void Blit(Texture source, RenderTexture dest) { }
+        public static void Blit(Texture source, RenderTexture dest, Material m, int pass) { }
+    }
+
+    public class CanvasRenderer { public float alpha = 1f; public void SetAlpha(float a) { alpha = a; } }
 }

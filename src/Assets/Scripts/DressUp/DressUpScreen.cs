@@ -1,16 +1,16 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Assets.Scripts.poco.DressUpItemsAllShop;
-using Assets.Scripts.poco.DressUpCategoriesAllShop;
+using Assets.Scripts.poco.DressUpItemsAllShop; using DressUpItemsAllShop = Assets.Scripts.poco.DressUpItemsAllShop;
+using Assets.Scripts.poco.DressUpCategoriesAllShop; using DressUpCategoriesAllShop = Assets.Scripts.poco.DressUpCategoriesAllShop;
 using DG.Tweening;
 using System.Linq;
 using System.Collections.Generic;
-using Assets.Scripts.poco.DressUpBuyingItems;
+using Assets.Scripts.poco.DressUpBuyingItems; using DressUpBuyingItems = Assets.Scripts.poco.DressUpBuyingItems;
 using Assets.Scripts.Helpers;
 using Assets.Scripts.Api;
-using Assets.Scripts.poco.DressUpCurrentAvatar;
-using Assets.Scripts.poco.DressUpAddItemAvatar;
-using Assets.Scripts.poco.DressUpItemsAlreadyBought;
+using Assets.Scripts.poco.DressUpCurrentAvatar; using DressUpCurrentAvatar = Assets.Scripts.poco.DressUpCurrentAvatar;
+using Assets.Scripts.poco.DressUpAddItemAvatar; using DressUpAddItemAvatar = Assets.Scripts.poco.DressUpAddItemAvatar;
+using Assets.Scripts.poco.DressUpItemsAlreadyBought; using DressUpItemsAlreadyBought = Assets.Scripts.poco.DressUpItemsAlreadyBought;
 using ThirdParty.Analytics;
 
 namespace Assets.Scripts.DressUp

@@ -1,0 +1,268 @@
+/*
+ * The screens that the other screens open: title (signs a new player in as a guest and goes on to
+ * the chapters), update popup, promoted game, password recovery, language, support sub-screen,
+ * memories, our games, in-game options and the bank. Each keeps its instance for the others.
+ */
+using System;
+using System.Collections.Generic;
+using Assets.Scripts.Api;
+using Assets.Scripts.Helpers;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class TitleScreen : MonoBehaviour
+{
+    public static TitleScreen instance;
+
+    void Awake()
+    {
+        instance = this;
+        EnableDisableObject(false);
+    }
+
+    public void EnableDisableObject(bool value)
+    {
+        gameObject.SetActive(value);
+        if (value && !GameManager.instance.getGameData().IsUserLoggedIn()) LoginGuest();
+    }
+
+    void LoginGuest()
+    {
+        CSRequestHelper currentRequest = new CSRequestHelper { Uri = RestApi.getAPI_LoginGuest(), Method = "GET" };
+        ClientServerManager.SendServerCall<string>(currentRequest, (response) => {
+            try {
+                LoginResponse.RootObject curResponse = JsonUtility.FromJson<LoginResponse.RootObject>(response);
+                if (GameManager.instance.getGameData().SetLoggedState(curResponse)) {
+                    GameManager.instance.getGameData().UpdateEnergyInfo(curResponse.session.avatar.energy_daily, curResponse.session.avatar.energy_premium);
+                    GameManager.instance.UpdateSessionAdsData(curResponse.session.ads);
+                    GameManager.instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS);
+                }
+            }
+            catch (Exception e) {
+                ErrorReporting.Send(currentRequest, response, e.ToString());
+            }
+        });
+    }
+}
+
+public class UpdatePopup : MonoBehaviour
+{
+    public static UpdatePopup instance;
+    public GameObject btnLater;
+    Action<int> onClick;
+
+    void Awake()
+    {
+        instance = this;
+        gameObject.SetActive(false);
+    }
+
+    /// <summary>Button 0 goes on with the game; button 1 opens the store. A forced update offers only the store.</summary>
+    public void DisplayUpdatePopup(bool isForceUpdate, Action<int> callback)
+    {
+        onClick = callback;
+        btnLater.SetActive(!isForceUpdate);
+        gameObject.SetActive(true);
+    }
+
+    public void LaterClickEvent()
+    {
+        gameObject.SetActive(false);
+        onClick(0);
+    }
+
+    public void UpdateClickEvent()
+    {
+        Application.OpenURL(GameManager.instance.getGameData().GetBigConfig().payload.game.updateRequired);
+        onClick(1);
+    }
+}
+
+public class PromoteGame : MonoBehaviour
+{
+    public static PromoteGame instance;
+    public Text txtTitle;
+    ChaptersGroupResponse.Promote promote;
+
+    void Awake()
+    {
+        instance = this;
+        EnableDisableObject(false);
+    }
+
+    public void EnableDisableObject(bool value)
+    {
+        gameObject.SetActive(value);
+    }
+
+    /// <summary>Shows the promoted game last given; called without one, it shows that one again.</summary>
+    public void DisplayPromoteData(ChaptersGroupResponse.Promote data = null)
+    {
+        if (data != null) promote = data;
+        txtTitle.text = promote == null ? string.Empty : promote.title;
+    }
+}
+
+public class RecoverPasswordScreen : MonoBehaviour
+{
+    public static RecoverPasswordScreen instance;
+
+    void Awake()
+    {
+        instance = this;
+        EnableDisableObject(false);
+    }
+
+    public void EnableDisableObject(bool value)
+    {
+        gameObject.SetActive(value);
+    }
+}
+
+public class LanguageScreen : MonoBehaviour
+{
+    public static LanguageScreen instance;
+
+    void Awake()
+    {
+        instance = this;
+        EnableDisableObject(false);
+    }
+
+    public void EnableDisableObject(bool value)
+    {
+        gameObject.SetActive(value);
+    }
+}
+
+public class SupportSubScreen : MonoBehaviour
+{
+    public static SupportSubScreen instance;
+
+    void Awake()
+    {
+        instance = this;
+        EnableDisableObject(false);
+    }
+
+    public void EnableDisableObject(bool value)
+    {
+        gameObject.SetActive(value);
+    }
+}
+
+public class PicturePageScreen : MonoBehaviour
+{
+    public static PicturePageScreen instance;
+
+    void Awake()
+    {
+        instance = this;
+        gameObject.SetActive(false);
+    }
+
+    public void OpenPictureScreen()
+    {
+        gameObject.SetActive(true);
+    }
+}
+
+public class OurGamesScreen : MonoBehaviour
+{
+    public static OurGamesScreen instance;
+    public string ourGamesData;
+
+    void Awake()
+    {
+        instance = this;
+        gameObject.SetActive(false);
+    }
+
+    public void LoadOurGameData()
+    {
+        CSRequestHelper currentRequest = new CSRequestHelper { Uri = RestApi.getAPI_GetOurGameList(), Method = "GET", Headers = GameManager.instance.getGameData().buildAuthDict() };
+        ClientServerManager.SendServerCall<string>(currentRequest, (response) => { ourGamesData = response; }, true, false);
+    }
+}
+
+namespace Assets.Scripts.Managers
+{
+    public class GameOptionsScreen : MonoBehaviour
+    {
+        public static GameOptionsScreen instance;
+
+        void Awake()
+        {
+            instance = this;
+            gameObject.SetActive(false);
+        }
+
+        public void OpenSettingsScreen()
+        {
+            gameObject.SetActive(true);
+        }
+    }
+}
+
+public class InAppPurchaseScreen : MonoBehaviour
+{
+    public static InAppPurchaseScreen instance;
+    public bool openedFromGame;
+
+    void Awake()
+    {
+        instance = this;
+        gameObject.SetActive(false);
+    }
+
+    public void OpenBankScreen(bool fromGame)
+    {
+        openedFromGame = fromGame;
+        gameObject.SetActive(true);
+    }
+}
+
+/// <summary>One group of chapters in the chapter list: its name and a line per chapter.</summary>
+public class DisplaySeason : MonoBehaviour
+{
+    public Text txtGroupName;
+    public Text txtChapters;
+
+    public void DisplaySeasonData(string groupName, List<ChaptersGroupResponse.Chapter> chapters)
+    {
+        txtGroupName.text = groupName;
+        txtChapters.text = string.Join("\n", chapters.ConvertAll(c => c.slug + " " + c.title + (c.completed ? " (completed)" : string.Empty)));
+    }
+
+    public void ClearCurrentData()
+    {
+        txtGroupName.text = string.Empty;
+        txtChapters.text = string.Empty;
+    }
+}
+
+/// <summary>One question of the support FAQ with its answer.</summary>
+public class DisplayFAQQuestion : MonoBehaviour
+{
+    public Text txtQuestion;
+    public Text txtAnswer;
+
+    public void DisplayFAQData(GetContactFAQ.Item item)
+    {
+        txtQuestion.text = item.question;
+        txtAnswer.text = item.answer;
+    }
+}
+
+/// <summary>One reward shown as the chest opens.</summary>
+public class RandomRewardView : MonoBehaviour
+{
+    public Text txtAmount;
+    public Text txtName;
+
+    public void InitReward(string asset, int value, string name)
+    {
+        txtAmount.text = value.ToString();
+        txtName.text = name;
+    }
+}
