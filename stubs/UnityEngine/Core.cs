@@ -189,6 +189,10 @@ namespace UnityEngine
         public Transform transform { get; private set; }
 
         public GameObject(string name = "GameObject") : this(name, false) { }
+        public GameObject(string name, params Type[] components) : this(name, components.Contains(typeof(RectTransform)))
+        {
+            foreach (var t in components.Where(t => !typeof(Transform).IsAssignableFrom(t))) AddComponent(t);
+        }
         internal GameObject(string name, bool rect)
         {
             this.name = name;
@@ -233,23 +237,44 @@ namespace UnityEngine
         public static GameObject Find(string name) { return All.FirstOrDefault(g => g.name == name && g.activeInHierarchy); }
         public static GameObject FindGameObjectWithTag(string tag) { return All.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
 
+        /// <summary>Copies the object with its children; references inside the copied tree point at the copies.</summary>
         internal GameObject Clone(Transform parent)
         {
+            var map = new Dictionary<object, object>();
+            var pairs = new List<(Component from, Component to)>();
+            var g = CloneTree(parent, map, pairs);
+            foreach (var (from, to) in pairs)
+                foreach (var f in from.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(f => f.DeclaringType != typeof(MonoBehaviour) && f.DeclaringType != typeof(Component) && !f.IsInitOnly))
+                {
+                    object v = f.GetValue(from);
+                    if (v is Array arr && arr.GetType().GetElementType().IsSubclassOf(typeof(Object)))
+                    {
+                        var copy = (Array)arr.Clone();
+                        for (int i = 0; i < copy.Length; i++) if (copy.GetValue(i) != null && map.TryGetValue(copy.GetValue(i), out var m)) copy.SetValue(m, i);
+                        v = copy;
+                    }
+                    else if (v != null && map.TryGetValue(v, out var mapped)) v = mapped;
+                    f.SetValue(to, v);
+                }
+            if (g.activeInHierarchy) g.Propagate(true);
+            return g;
+        }
+        GameObject CloneTree(Transform parent, Dictionary<object, object> map, List<(Component, Component)> pairs)
+        {
             var g = new GameObject(name, transform is RectTransform) { tag = tag, activeSelfFlag = activeSelfFlag };
-            var rt = transform as RectTransform;
-            if (rt != null) ((RectTransform)g.transform).CopyFrom(rt);
+            map[this] = g; map[transform] = g.transform;
+            if (transform is RectTransform rt) ((RectTransform)g.transform).CopyFrom(rt);
             g.transform.localPosition = transform.localPosition; g.transform.localScale = transform.localScale;
             if (parent != null) g.transform.SetParent(parent);
             foreach (var c in components.Where(c => !(c is Transform)))
             {
                 var copy = (Component)Activator.CreateInstance(c.GetType());
-                foreach (var f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(f => f.DeclaringType != typeof(MonoBehaviour) && f.DeclaringType != typeof(Component)))
-                    f.SetValue(copy, f.GetValue(c));
                 copy.gameObject = g;
                 g.components.Add(copy);
+                map[c] = copy;
+                pairs.Add((c, copy));
             }
-            foreach (var child in transform.children.ToArray()) child.gameObject.Clone(g.transform);
-            if (g.activeInHierarchy) foreach (var b in g.components.OfType<MonoBehaviour>().ToArray()) b.Activated();
+            foreach (var child in transform.children.ToArray()) child.gameObject.CloneTree(g.transform, map, pairs);
             return g;
         }
         internal void Destroy()
