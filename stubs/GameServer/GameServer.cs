@@ -173,6 +173,8 @@ namespace GameServerStandIn
             {
                 case "GET configuration":
                     return Answer(null, JToken.Parse(Assets(data["configuration"].ToString())));
+                case "GET contact/all/faq":
+                    return Answer(account, new JObject { ["items"] = data["faq"] });
                 case "GET auth/guest":
                 {
                     Account guest = accounts.Values.FirstOrDefault(a => a.guest && a.adId == query["adId"]);
@@ -319,8 +321,6 @@ namespace GameServerStandIn
                 foreach (var token in tokens.Where(t => t.Value == account.id).Select(t => t.Key).ToList()) tokens.Remove(token);
                 return Answer(null);
             }
-            if (method == "GET" && route == "contact/all/faq")
-                return Answer(account, new JObject { ["items"] = data["faq"] });
             if (method == "GET" && route == "promote/current/games/all")
                 return Answer(account, new JObject { ["items"] = data["games"] });
             return DressUp(method, route, query, input, account) ?? Answer(account, null, "Unknown address: " + method + " " + route);

@@ -30,7 +30,12 @@ namespace UnityEngine
         static readonly List<Action> queue = new List<Action>();
         public static event Action OnFrame;
 
+        static readonly List<System.Threading.Tasks.Task> running = new List<System.Threading.Tasks.Task>();
+
         public static void Post(Action a) { lock (queue) queue.Add(a); }
+
+        /// <summary>Work in flight (a network request): the next frame waits for it, so its answer comes in frame order.</summary>
+        public static void Track(System.Threading.Tasks.Task t) { lock (running) running.Add(t); }
 
         public static void Frame()
         {
@@ -38,9 +43,12 @@ namespace UnityEngine
             Time.time += FrameTime;
             Time.fixedTime = Time.time;
             Time.frameCount++;
+            System.Threading.Tasks.Task[] wait;
+            lock (running) { wait = running.ToArray(); running.Clear(); }
+            try { System.Threading.Tasks.Task.WaitAll(wait); } catch (AggregateException) { }
             List<Action> now;
             lock (queue) { now = new List<Action>(queue); queue.Clear(); }
-            foreach (var a in now) a();
+            foreach (var a in now) try { a(); } catch (Exception e) { Debug.LogError(e); }
             foreach (var b in MonoBehaviour.All.ToArray()) b.Tick();
             OnFrame?.Invoke();
             Input.pressed.Clear();
@@ -223,7 +231,7 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type t)
         {
-            var c = (Component)Activator.CreateInstance(t);
+            var c = (Component)Activator.CreateInstance(t, true);
             c.gameObject = this;
             components.Add(c);
             if (c is MonoBehaviour b && activeInHierarchy) b.Activated();
@@ -268,7 +276,7 @@ namespace UnityEngine
             if (parent != null) g.transform.SetParent(parent);
             foreach (var c in components.Where(c => !(c is Transform)))
             {
-                var copy = (Component)Activator.CreateInstance(c.GetType());
+                var copy = (Component)Activator.CreateInstance(c.GetType(), true);
                 copy.gameObject = g;
                 g.components.Add(copy);
                 map[c] = copy;
@@ -402,7 +410,7 @@ namespace UnityEngine
         internal void Call(string method)
         {
             var m = GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-            if (m != null) m.Invoke(this, null);
+            try { m?.Invoke(this, null); } catch (TargetInvocationException e) { Debug.LogError(e.InnerException); }
         }
         internal void Activated()
         {
@@ -436,7 +444,9 @@ namespace UnityEngine
             while (c.stack.Count > 0)
             {
                 var top = c.stack.Peek();
-                if (!top.MoveNext()) { c.stack.Pop(); continue; }
+                bool more;
+                try { more = top.MoveNext(); } catch (Exception e) { Debug.LogError(e); c.done = true; return; }
+                if (!more) { c.stack.Pop(); continue; }
                 var y = top.Current;
                 if (y is WaitForSeconds w) c.waitUntil = Time.time + w.seconds;
                 else if (y is Coroutine inner) c.waitFor = inner;

@@ -45,7 +45,7 @@ public class AssetCache : MonoBehaviour
             Engine.Post(() => onProgress?.Invoke(pair.Key, index, list.Count));
             return t.Result;
         })).ToArray();
-        Task.WhenAll(tasks).ContinueWith(t => Engine.Post(() => onDone(t.Result.All(ok => ok))));
+        Engine.Track(Task.WhenAll(tasks).ContinueWith(t => Engine.Post(() => onDone(t.Result.All(ok => ok)))));
     }
 
     public void EnqueueOneResAndWait(string key, string url, Action<bool> onDone, bool isExpirable)

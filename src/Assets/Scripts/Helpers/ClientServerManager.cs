@@ -40,7 +40,7 @@ namespace Assets.Scripts.Helpers
             string body = request.Body != null ? JsonUtility.ToJson(request.Body) : request.BodyString;
             if (!string.IsNullOrEmpty(body)) message.Content = new StringContent(body, Encoding.UTF8, "application/json");
 
-            client.SendAsync(message).ContinueWith(task =>
+            Engine.Track(client.SendAsync(message).ContinueWith(task =>
             {
                 string text = null;
                 Exception error = task.Exception;
@@ -56,7 +56,7 @@ namespace Assets.Scripts.Helpers
                     }
                     onSuccess(typeof(T) == typeof(string) ? (T)(object)text : JsonUtility.FromJson<T>(text));
                 });
-            });
+            }));
         }
     }
 
