@@ -1,6 +1,7 @@
 // The start: runs the game as the engine would, with the game-server stand-in, and delivers typed
 // lines as the event system would:
-//   Screen.Method [args]     call a screen's public handler (e.g. LoginScreen.SignInWithWelsanoAccountClickEvent)
+//   Screen.Method [args]     call a screen's public handler (e.g. LoginScreen.SignInWithWelsanoAccountClickEvent);
+//                            an event argument left out is null
 //   Screen.field=value       set an input field's text, a toggle or a text (e.g. LoginScreen.inputEmailAddress=a@b.c)
 //   key escape               press the back key for one frame
 //   frames N                 run N frames (0.1 s each)
@@ -52,8 +53,8 @@ public static class Program
         else
         {
             string[] call = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            MethodInfo method = screen.GetType().GetMethods().First(m => m.Name == call[0] && m.GetParameters().Length >= call.Length - 1 && m.GetParameters().Skip(call.Length - 1).All(p => p.HasDefaultValue));
-            object[] args = method.GetParameters().Select((p, i) => i + 1 < call.Length ? Convert.ChangeType(call[i + 1], p.ParameterType, CultureInfo.InvariantCulture) : p.DefaultValue).ToArray();
+            MethodInfo method = screen.GetType().GetMethods().First(m => m.Name == call[0] && m.GetParameters().Length >= call.Length - 1 && m.GetParameters().Skip(call.Length - 1).All(p => p.HasDefaultValue || !p.ParameterType.IsValueType));
+            object[] args = method.GetParameters().Select((p, i) => i + 1 < call.Length ? Convert.ChangeType(call[i + 1], p.ParameterType, CultureInfo.InvariantCulture) : (p.HasDefaultValue ? p.DefaultValue : null)).ToArray();
             method.Invoke(screen, args);
         }
         Engine.Frames(5);

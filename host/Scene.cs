@@ -64,6 +64,9 @@ public static class Scene
             Screens[type] = (MonoBehaviour)go.AddComponent(type);
             Fill(Screens[type], prefabs);
         }
+        var play = Get<GamePlayScreen>();
+        foreach (var typer in new[] { play.textNPCMiddleTextTyper, play.textNarrativeTextTyper, play.mePanelTextTyper, play.mePanelThoughtsTextTyper })
+            typer.PrintCompleted.AddListener(play.OnTypeTextCompleted);
         foreach (var screen in Screens.Values) screen.gameObject.SetActive(true);
     }
 

@@ -1,6 +1,6 @@
 // Stand-ins for outside plug-ins that the game names: the REST client and promise namespaces
 // (Proyecto26, RSG; the game's own ClientServerManager does the requests), the text typer
-// (RedBlueGames.Tools.TextTyper: shows the whole text at once), vibration (MoreMountains),
+// (RedBlueGames.Tools.TextTyper: shows the whole text at once and reports it printed on the next frame), vibration (MoreMountains),
 // the safe-area simulator (Crystal), streaming-assets access, the Facebook SDK namespace, and
 // the engine's networking, audio-mixer and advertisement modules.
 using System;
@@ -18,14 +18,16 @@ namespace RedBlueGames.Tools.TextTyper
     using UnityEngine.UI;
     public class TextTyper : MonoBehaviour
     {
-        public event Action PrintCompleted;
+        public UnityEngine.Events.UnityEvent PrintCompleted = new UnityEngine.Events.UnityEvent();
+        bool typing;
         public void TypeText(string text, float printDelay = -1f)
         {
             var t = GetComponent<Text>();
             if (t != null) t.text = text;
-            PrintCompleted?.Invoke();
+            typing = true;
         }
-        public void Skip() { PrintCompleted?.Invoke(); }
+        void Update() { if (typing) Skip(); }
+        public void Skip() { typing = false; PrintCompleted.Invoke(); }
     }
 }
 
