@@ -3,6 +3,7 @@
 //   Screen.Method [args]     call a screen's public handler (e.g. LoginScreen.SignInWithWelsanoAccountClickEvent);
 //                            an event argument left out is null
 //   Screen.field=value       set an input field's text, a toggle or a text (e.g. LoginScreen.inputEmailAddress=a@b.c)
+//   click Name [n]           click the n-th active button (from 0) whose name starts with Name
 //   key escape               press the back key for one frame
 //   frames N                 run N frames (0.1 s each)
 //   show                     print the active screens with their texts, and the popup
@@ -41,6 +42,7 @@ public static class Program
         string[] words = line.Split(' ', 2);
         if (words[0] == "frames") { Engine.Frames(int.Parse(words[1])); return string.Empty; }
         if (words[0] == "show") return Show();
+        if (words[0] == "click") { Click(words[1].Split(' ')); return string.Empty; }
         if (words[0] == "key") { Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); Engine.Frame(); return string.Empty; }
         int dot = line.IndexOf('.');
         MonoBehaviour screen = Scene.Screens.Values.First(s => s.GetType().Name == line.Substring(0, dot));
@@ -59,6 +61,15 @@ public static class Program
         }
         Engine.Frames(5);
         return string.Empty;
+    }
+
+    /// <summary>Clicks the n-th active button (from 0) whose object's name starts with the given name.</summary>
+    static void Click(string[] nameAndIndex)
+    {
+        Scene.Screens.Values.SelectMany(s => s.GetComponentsInChildren<Button>())
+            .Where(b => b.gameObject.activeInHierarchy && b.name.StartsWith(nameAndIndex[0]))
+            .ElementAt(nameAndIndex.Length > 1 ? int.Parse(nameAndIndex[1]) : 0).onClick.Invoke();
+        Engine.Frames(5);
     }
 
     static void Set(MonoBehaviour screen, string fieldName, string value)

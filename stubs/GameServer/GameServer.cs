@@ -350,7 +350,7 @@ namespace GameServerStandIn
                     account.owned.Add(id);
                     return Answer(account);
                 }
-                case "POST items/all/dressup":
+                case "PUT items/all/dressup":
                 {
                     var bodies = input["bodies"]?.ToObject<List<int>>() ?? new List<int>();
                     var dressup = input["dressup"]?.ToObject<List<int>>() ?? new List<int>();

@@ -245,14 +245,15 @@ namespace UnityEngine
         public static GameObject Find(string name) { return All.FirstOrDefault(g => g.name == name && g.activeInHierarchy); }
         public static GameObject FindGameObjectWithTag(string tag) { return All.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
 
-        /// <summary>Copies the object with its children; references inside the copied tree point at the copies.</summary>
+        /// <summary>Copies the object with its children; references inside the copied tree point at the copies.
+        /// A copy's events start with no listeners, as listeners added at run time are not copied.</summary>
         internal GameObject Clone(Transform parent)
         {
             var map = new Dictionary<object, object>();
             var pairs = new List<(Component from, Component to)>();
             var g = CloneTree(parent, map, pairs);
             foreach (var (from, to) in pairs)
-                foreach (var f in from.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(f => f.DeclaringType != typeof(MonoBehaviour) && f.DeclaringType != typeof(Component) && !f.IsInitOnly))
+                foreach (var f in from.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(f => f.DeclaringType != typeof(MonoBehaviour) && f.DeclaringType != typeof(Component) && !f.IsInitOnly && !IsEvent(f.FieldType)))
                 {
                     object v = f.GetValue(from);
                     if (v is Array arr && arr.GetType().GetElementType().IsSubclassOf(typeof(Object)))
@@ -267,6 +268,7 @@ namespace UnityEngine
             if (g.activeInHierarchy) g.Propagate(true);
             return g;
         }
+        static bool IsEvent(Type t) { return t != null && (t.Namespace == "UnityEngine.Events" || IsEvent(t.BaseType)); }
         GameObject CloneTree(Transform parent, Dictionary<object, object> map, List<(Component, Component)> pairs)
         {
             var g = new GameObject(name, transform is RectTransform) { tag = tag, activeSelfFlag = activeSelfFlag };

@@ -68,7 +68,9 @@ namespace UnityEngine.UI
 
     public class Text : Graphic
     {
-        public string text = string.Empty;
+        string shown = string.Empty;
+        /// <summary>The shown text; null shows nothing, as in the engine.</summary>
+        public string text { get { return shown; } set { shown = value ?? string.Empty; } }
         public int fontSize;
         public float preferredHeight { get { return 0; } }
     }
