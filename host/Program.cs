@@ -1,7 +1,8 @@
 // The start: runs the game as the engine would, with the game-server stand-in, and delivers typed
 // lines as the event system would:
 //   Screen.Method [args]     call a screen's public handler (e.g. LoginScreen.SignInWithWelsanoAccountClickEvent);
-//                            an event argument left out is null
+//                            an event argument left out is null; an argument naming a field of the
+//                            screen hands on that element
 //   Screen.field=value       set an input field's text, a toggle or a text (e.g. LoginScreen.inputEmailAddress=a@b.c)
 //   click Name [n]           click the n-th active button (from 0) whose name starts with Name
 //   key escape               press the back key for one frame
@@ -56,7 +57,7 @@ public static class Program
         {
             string[] call = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             MethodInfo method = screen.GetType().GetMethods().First(m => m.Name == call[0] && m.GetParameters().Length >= call.Length - 1 && m.GetParameters().Skip(call.Length - 1).All(p => p.HasDefaultValue || !p.ParameterType.IsValueType));
-            object[] args = method.GetParameters().Select((p, i) => i + 1 < call.Length ? Convert.ChangeType(call[i + 1], p.ParameterType, CultureInfo.InvariantCulture) : (p.HasDefaultValue ? p.DefaultValue : null)).ToArray();
+            object[] args = method.GetParameters().Select((p, i) => i + 1 < call.Length ? Argument(screen, call[i + 1], p.ParameterType) : (p.HasDefaultValue ? p.DefaultValue : null)).ToArray();
             method.Invoke(screen, args);
         }
         Engine.Frames(5);
@@ -70,6 +71,13 @@ public static class Program
             .Where(b => b.gameObject.activeInHierarchy && b.name.StartsWith(nameAndIndex[0]))
             .ElementAt(nameAndIndex.Length > 1 ? int.Parse(nameAndIndex[1]) : 0).onClick.Invoke();
         Engine.Frames(5);
+    }
+
+    /// <summary>A typed argument: the screen's field of that name (as a scene hands an element to a click), else the value.</summary>
+    static object Argument(MonoBehaviour screen, string word, Type type)
+    {
+        FieldInfo field = screen.GetType().GetField(word, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        return field != null && type.IsAssignableFrom(field.FieldType) ? field.GetValue(screen) : Convert.ChangeType(word, type, CultureInfo.InvariantCulture);
     }
 
     static void Set(MonoBehaviour screen, string fieldName, string value)

@@ -36,7 +36,8 @@ public static class Scene
     /// <summary>Starts the game-server stand-in on the game's API root.</summary>
     public static GameServerStandIn.GameServer StartServer()
     {
-        return new GameServerStandIn.GameServer(Config.GetConfigGameApiURL(), Path.Combine(Resources.Folder, "Localization"));
+        Directory.CreateDirectory(Application.persistentDataPath);
+        return new GameServerStandIn.GameServer(Config.GetConfigGameApiURL(), Path.Combine(Resources.Folder, "Localization"), Path.Combine(Application.persistentDataPath, "server.json"));
     }
 
     public static void Build()
@@ -70,11 +71,14 @@ public static class Scene
         foreach (var screen in Screens.Values) screen.gameObject.SetActive(true);
     }
 
-    /// <summary>A blank element of the given type, as a scene's object holds it, with its own fields filled.</summary>
+    /// <summary>A blank element of the given type, as a scene's object holds it, with its own fields filled;
+    /// it stands in a holder inside a row, as the game reaches up to two levels above an element.</summary>
     static GameObject Element(Type type, string name, Transform parent)
     {
+        var row = new GameObject(name + "Row", typeof(RectTransform));
+        row.transform.SetParent(parent);
         var holder = new GameObject(name + "Holder", Standard.Prepend(typeof(RectTransform)).ToArray());
-        holder.transform.SetParent(parent);
+        holder.transform.SetParent(row.transform);
         var go = new GameObject(name, Standard.Prepend(typeof(RectTransform)).ToArray());
         go.transform.SetParent(holder.transform);
         var grandChild = new GameObject("0", Standard.Prepend(typeof(RectTransform)).ToArray());

@@ -71,6 +71,7 @@ public class MyAccountScreen : MonoBehaviour
         ActionEvents.OnLoadGameData += OnLoadGameData;
 
         ActionEvents.OnLogoutPlayer += OnLogoutPlayer;
+        LanguageScreen.OnLanguageSelected += HandleOnLanguageChange;
 
         EnableDisableObject(false);
     }

@@ -152,6 +152,7 @@ public class SupportScreen : MonoBehaviour {
 
     public void SupportSelectionClickEvent(int index) {
         AudioManager.SharedInstance.PlayButtonClickedSound();
+        SupportSubScreen.instance.OpenSupportSubScreen(index);
         EnableDisableObject(false);
     }
     #endregion

@@ -1,8 +1,9 @@
 // Stand-in for the game's server: a small HTTP server on this machine that answers the addresses
 // RestApi builds (<root>/<locale>/game/<domain>/<path>). Accounts, energy, chapter progress,
-// rewards and outfits are kept in memory and computed from what the game sends; chapters, items,
-// FAQ and the configuration come from data.json beside it. Images are blank placeholders and the
-// localization files are read from the game's Resources folder.
+// rewards and outfits are kept in memory, and in a state file between starts, and computed from
+// what the game sends; chapters, items, FAQ and the configuration come from data.json beside it;
+// support messages are printed. Images are blank placeholders and the localization files are read
+// from the game's Resources folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,22 +29,26 @@ namespace GameServerStandIn
         public List<int> owned = new List<int>(), bodies = new List<int>(), dressup = new List<int>();
     }
 
+    [JsonObject(MemberSerialization.OptIn)]
     public class GameServer : IDisposable
     {
         readonly HttpListener listener = new HttpListener();
         readonly JObject data;
-        readonly string root, localizationFolder;
-        readonly Dictionary<int, Account> accounts = new Dictionary<int, Account>();
-        readonly Dictionary<string, int> tokens = new Dictionary<string, int>();
+        readonly string root, localizationFolder, stateFile;
+        [JsonProperty] readonly Dictionary<int, Account> accounts = new Dictionary<int, Account>();
+        [JsonProperty] readonly Dictionary<string, int> tokens = new Dictionary<string, int>();
         readonly Random random = new Random();
-        int nextId = 1;
+        [JsonProperty] int nextId = 1;
         public Func<DateTime> Now = () => DateTime.UtcNow;
 
         /// <param name="apiRoot">The game API root the game is pointed at, e.g. http://127.0.0.1:5080/api</param>
-        public GameServer(string apiRoot, string localizationFolder)
+        /// <param name="stateFile">Where the accounts and sessions are kept between starts, as a server keeps its database.</param>
+        public GameServer(string apiRoot, string localizationFolder, string stateFile)
         {
             root = apiRoot.TrimEnd('/');
             this.localizationFolder = localizationFolder;
+            this.stateFile = stateFile;
+            if (File.Exists(stateFile)) JsonConvert.PopulateObject(File.ReadAllText(stateFile), this);
             data = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
             var uri = new Uri(root);
             listener.Prefixes.Add(uri.GetLeftPart(UriPartial.Authority) + "/");
@@ -51,7 +56,11 @@ namespace GameServerStandIn
             Task.Run(Loop);
         }
 
-        public void Dispose() { listener.Close(); }
+        public void Dispose()
+        {
+            listener.Close();
+            File.WriteAllText(stateFile, JsonConvert.SerializeObject(this));
+        }
 
         async Task Loop()
         {
@@ -137,7 +146,7 @@ namespace GameServerStandIn
             return Answer(account, new JObject
             {
                 ["token"] = token,
-                ["user"] = new JObject { ["id"] = account.id, ["guest"] = account.guest, ["state"] = account.guest ? 0 : 1, ["username"] = account.username, ["email"] = account.email }
+                ["user"] = new JObject { ["id"] = account.guest ? 0 : account.id, ["guest"] = account.guest, ["state"] = account.guest ? 0 : 1, ["username"] = account.username, ["email"] = account.email }
             });
         }
 
@@ -175,6 +184,11 @@ namespace GameServerStandIn
                     return Answer(null, JToken.Parse(Assets(data["configuration"].ToString())));
                 case "GET contact/all/faq":
                     return Answer(account, new JObject { ["items"] = data["faq"] });
+                case "POST contact":
+                case "POST reports/translations":
+                    if (string.IsNullOrWhiteSpace((string)input["message"])) return Answer(account, null, "The message can't be empty.");
+                    Console.WriteLine("Support (" + route + ") from " + input["email"] + ": " + input["message"]);
+                    return Answer(account);
                 case "GET auth/guest":
                 {
                     Account guest = accounts.Values.FirstOrDefault(a => a.guest && a.adId == query["adId"]);

@@ -179,9 +179,10 @@ namespace UnityEngine
             (copy as GameObject ?? (copy as Component)?.gameObject)?.transform.SetParent(parent);
             return copy;
         }
+        /// <summary>Destroys at the end of the frame, as the engine does.</summary>
         public static void Destroy(Object o, float t = 0)
         {
-            if (o is GameObject g) g.Destroy();
+            if (o is GameObject g) Engine.Post(g.Destroy);
             else if (o is Component c) c.gameObject.components.Remove(c);
         }
         public static void DontDestroyOnLoad(Object o) { }

@@ -1,6 +1,6 @@
 /*
  * The screens that the other screens open: title (signs a new player in as a guest and goes on to
- * the chapters), update popup, promoted game, password recovery, language, support sub-screen,
+ * the chapters), update popup, promoted game, password recovery, language, support form,
  * memories, our games, in-game options and the bank. Each keeps its instance for the others.
  */
 using System;
@@ -122,6 +122,8 @@ public class RecoverPasswordScreen : MonoBehaviour
 public class LanguageScreen : MonoBehaviour
 {
     public static LanguageScreen instance;
+    /// <summary>Raised with the index, in the language list, of the language the player picks.</summary>
+    public static event Action<int> OnLanguageSelected;
 
     void Awake()
     {
@@ -132,12 +134,23 @@ public class LanguageScreen : MonoBehaviour
     public void EnableDisableObject(bool value)
     {
         gameObject.SetActive(value);
+    }
+
+    public void LanguageClickEvent(int selected)
+    {
+        OnLanguageSelected?.Invoke(selected);
+        EnableDisableObject(false);
     }
 }
 
+/// <summary>The support form that the support screen's selection opens: 0 writes to support, 1 reports a translation.</summary>
 public class SupportSubScreen : MonoBehaviour
 {
     public static SupportSubScreen instance;
+    public Text txtTitle;
+    public InputField inputEmail;
+    public InputField inputMessage;
+    int selected;
 
     void Awake()
     {
@@ -148,6 +161,34 @@ public class SupportSubScreen : MonoBehaviour
     public void EnableDisableObject(bool value)
     {
         gameObject.SetActive(value);
+    }
+
+    public void OpenSupportSubScreen(int index)
+    {
+        selected = index;
+        txtTitle.text = LocalizationManager.SharedInstance.GetValueForKey(index == 0 ? "CONTACT_TITLE" : "REPORT_TITLE", false);
+        EnableDisableObject(true);
+    }
+
+    public void SendClickEvent()
+    {
+        CSRequestHelper currentRequest = new CSRequestHelper
+        {
+            Uri = selected == 0 ? RestApi.postAPI_PostContactDetails() : RestApi.postAPI_PostReportDetails(),
+            Method = "POST",
+            Headers = GameManager.instance.getGameData().buildAuthDict(),
+            Body = new GetContactFAQ.ContactInputParams { email = inputEmail.text, message = inputMessage.text }
+        };
+        ClientServerManager.SendServerCall<string>(currentRequest, (response) => {
+            GetContactFAQ.RootObject curResponse = JsonUtility.FromJson<GetContactFAQ.RootObject>(response);
+            if (GameManager.instance.Response_HasErrors(curResponse)) {
+                GameManager.instance.Response_ShowErrors(string.Empty, curResponse, false);
+                return;
+            }
+            inputMessage.text = string.Empty;
+            EnableDisableObject(false);
+            PopupScreen.instance.DisplayPopupClickEvent(string.Empty, LocalizationManager.SharedInstance.GetValueForKey("MESSAGE_SENT", false), this);
+        });
     }
 }
 

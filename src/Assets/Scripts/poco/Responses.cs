@@ -421,4 +421,11 @@ namespace GetContactFAQ
         public string question;
         public string answer;
     }
+
+    [Serializable]
+    public class ContactInputParams
+    {
+        public string email;
+        public string message;
+    }
 }
