@@ -2,6 +2,7 @@
 // the tests drive it in turn with the host's typed lines.
 using System;
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 [CollectionDefinition("game")]
@@ -9,20 +10,44 @@ public class GameCollection : ICollectionFixture<Game> { }
 
 public class Game : IDisposable
 {
-    readonly IDisposable server;
+    static IDisposable server;
 
     public Game()
     {
-        UnityEngine.Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
+        Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
         server = Scene.StartServer();
         Scene.Build();
-        UnityEngine.Engine.Frames(100);
+        Engine.Frames(100);
     }
 
     public static string Run(params string[] lines)
     {
         foreach (var line in lines) Program.Run(line);
         return Program.Show();
+    }
+
+    /// <summary>Starts over on a new device: the player logs out and the splash signs a new guest in.</summary>
+    public static string NewGuest()
+    {
+        PlayerPrefs.SetString("_advertising_id", Guid.NewGuid().ToString());
+        return Run("PopupScreen.EnableDisableObject false", "SettingsScreen.LogoutClickEvent", "frames 100");
+    }
+
+    /// <summary>Signs the player up with a new e-mail and the given password; gives the e-mail.</summary>
+    public static string SignUp(string password = "secret12")
+    {
+        string email = Guid.NewGuid().ToString("N") + "@mail.test";
+        Run("SignupWelsanoAccount.OpenSignUpWelsanoAccount", "SignupWelsanoAccount.inputEmailAddress=" + email,
+            "SignupWelsanoAccount.inputPassword=" + password, "SignupWelsanoAccount.SignUpWithWelsanoAccountClickEvent", "frames 20");
+        return email;
+    }
+
+    /// <summary>The game and its server start again: the server reads back its accounts, the prefs are read from their file.</summary>
+    public static void Restart()
+    {
+        server.Dispose();
+        server = Scene.StartServer();
+        PlayerPrefs.Reload();
     }
 
     public void Dispose() { server.Dispose(); }

@@ -1,12 +1,193 @@
+// One test a job of ../shared/DESIGN.md, driven as the start host drives the game.
+using System.Linq;
+using System.Reflection;
+using Assets.Scripts.Api;
+using Assets.Scripts.DressUp;
+using Assets.Scripts.Helpers;
+using UnityEngine.UI;
 using Xunit;
 
 [Collection("game")]
 public class JobTests
 {
+    static GameData Data { get { return GameManager.instance.getGameData(); } }
+
+    /// <summary>Plays chapter 1 from the chapter screen to its end: dialogue, an answer and the input box.</summary>
+    internal static string PlayChapterOne()
+    {
+        Game.Run("ChapterScreen.PlayButtonClickEvent", "frames 50");
+        Game.Run("GamePlayScreen.OnPointerClick", "frames 30", "GamePlayScreen.OnPointerClick", "frames 30");
+        string answered = Game.Run("GamePlayScreen.OnAnswerButton 0", "frames 30");
+        Game.Run("GamePlayScreen.OnPointerClick", "frames 30", "GamePlayScreen.textAskDialogInputField=Kim");
+        return answered + Game.Run("GamePlayScreen.OnInputDataOK", "frames 30");
+    }
+
     [Fact]
     public void SplashLoadsConfigurationLogsInAGuestAndShowsTheChapters()
     {
-        Assert.True(GameManager.instance.getGameData().IsUserLoggedIn());
-        Assert.Contains("[ChapterScreen]", Game.Run("show"));
+        Assert.Contains("[ChapterScreen]", Game.NewGuest());
+        Assert.NotNull(Data.GetBigConfig());
+        Assert.True(Data.IsUserLoggedIn() && Data.IsGuestUser);
+    }
+
+    [Fact]
+    public void LoginWithEmailAndPassword()
+    {
+        Game.NewGuest();
+        string email = Game.SignUp();
+        Game.NewGuest();
+        string shown = Game.Run("LoginScreen.EnableDisableObject true", "LoginScreen.inputEmailAddress=" + email,
+            "LoginScreen.inputPassword=secret12", "LoginScreen.SignInWithWelsanoAccountClickEvent", "frames 20");
+        Assert.Contains("txtBody=You are logged in.", shown);
+        Assert.Equal(email, Data.EmailId);
+    }
+
+    [Fact]
+    public void SignUpRegistersTheGuestAndShowsTheAccount()
+    {
+        Game.NewGuest();
+        int avatar = Data.GetAvatarId();
+        string email = Game.SignUp();
+        Assert.Contains("E-mail <b>" + email + "</b>", Game.Run("show"));
+        Assert.False(Data.IsGuestUser);
+        Assert.Equal(avatar, Data.GetAvatarId());
+    }
+
+    [Fact]
+    public void FacebookLogin()
+    {
+        Game.NewGuest();
+        Assert.Contains("txtBody=You are logged in.", Game.Run("LoginScreen.LoginWithFacebookClickEvent", "frames 20"));
+        Assert.False(Data.IsGuestUser);
+    }
+
+    [Fact]
+    public void MenuOpensBankFreeEnergyMemoriesAndDressUp()
+    {
+        Game.NewGuest();
+        Assert.Contains("[InAppPurchaseScreen]", Game.Run("ChapterScreen.MenuButtonClickEvent", "MenuScreen.BankClickEvent"));
+        Assert.Contains("[FreeApScreen]", Game.Run("ChapterScreen.MenuButtonClickEvent", "MenuScreen.FreeApClickEvent", "frames 20"));
+        Assert.Contains("[PicturePageScreen]", Game.Run("ChapterScreen.MenuButtonClickEvent", "MenuScreen.MemoriesClickEvent"));
+        Assert.Contains("headerText=Outfit", Game.Run("ChapterScreen.MenuButtonClickEvent", "MenuScreen.DressUpClickEvent", "frames 50"));
+    }
+
+    [Fact]
+    public void ChapterListPlaysTheChapterAfterItsTitle()
+    {
+        Assert.Contains("txtChapters=1 The letter", Game.NewGuest());
+        Assert.Contains("[ChapterTitleScreen] textTitle=Chapter 1 | textDesc=The letter", Game.Run("ChapterScreen.PlayButtonClickEvent"));
+        Assert.Contains("textNarrativeTextTyper=A letter waits at your door.", Game.Run("frames 50"));
+    }
+
+    [Fact]
+    public void GameplayShowsDialogueSceneAndAnswersUpToTheInputBox()
+    {
+        Game.NewGuest();
+        string start = Game.Run("ChapterScreen.PlayButtonClickEvent", "frames 50");
+        Assert.Contains("txtFilter=flashback", start);
+        Assert.Contains("txtWeather=rain", start);
+        string end = PlayChapterOne();
+        Assert.Contains("textNarrativeTextTyper=You read it twice.", end);
+        Assert.Contains("[EndOfChapter]", end);
+    }
+
+    [Fact]
+    public void EndOfChapterLikesAndGoesOnToTheCallAndMessages()
+    {
+        Game.NewGuest();
+        PlayChapterOne();
+        Assert.Contains("textThanks=Thank you!", Game.Run("EndOfChapter.BtnLikeClicked"));
+        Assert.Contains("[GamePlayPhoneCall]", Game.Run("EndOfChapter.BtnNextChapterClicked", "frames 60"));
+        Assert.Contains("txtMessages=Anna: Meet me tonight.", Game.Run("GamePlayScreen.OnPointerClick", "frames 30"));
+    }
+
+    [Fact]
+    public void DressUpBuysAnItemAndSavesTheOutfit()
+    {
+        Game.NewGuest();
+        Game.Run("ChapterScreen.MenuButtonClickEvent", "MenuScreen.DressUpClickEvent", "frames 50", "click ButtonItemCategory 1");
+        Assert.Contains("txtMessage=Price: 2", Game.Run("click ButtonCloth 1"));
+        Game.Run("DressUpPopupScreen.OkayClickEvent", "frames 10", "DressUpScreen.CloseClickEvent", "frames 20");
+        Assert.Equal(0, Data.EnergyDaily + Data.EnergyPremium);
+
+        Game.Run("ChapterScreen.MenuButtonClickEvent", "MenuScreen.DressUpClickEvent", "frames 50", "click ButtonItemCategory 1");
+        ButtonCloth longHair = Scene.Get<DressUpScreen>().GetComponentsInChildren<ButtonCloth>().Single(b => b.gameObject.activeInHierarchy && b.Item.id == 11);
+        Assert.True(((Image)typeof(ButtonCloth).GetField("redFrame", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(longHair)).enabled);
+        Game.Run("DressUpScreen.CloseClickEvent", "frames 20");
+    }
+
+    [Fact]
+    public void FreeEnergyFromTheCalendarOnceADayWithAVideoAndFromTheChest()
+    {
+        Game.NewGuest();
+        Game.Run("ChapterScreen.MenuButtonClickEvent", "MenuScreen.FreeApClickEvent", "frames 30");
+        Assert.Contains("txtBody=Watch a video for 2 more energy?", Game.Run("FreeApScreen.ClaimCalendarChestClickEvent"));
+        Game.Run("PopupScreen.OkClickEvent", "frames 80");
+        Assert.Equal(2 + 1 + 2, Data.EnergyDaily + Data.EnergyPremium);
+        Assert.DoesNotContain("[PopupScreen]", Game.Run("FreeApScreen.ClaimCalendarChestClickEvent"));
+        Game.Run("FreeApScreen.OpenSafeWinsClickEvent", "frames 120");
+        Assert.Equal(2 + 1 + 2 + 2, Data.EnergyDaily + Data.EnergyPremium);
+    }
+
+    [Fact]
+    public void SettingsTurnTheMusicOffAndLogOut()
+    {
+        Game.NewGuest();
+        Game.SignUp();
+        Game.Run("ChapterScreen.SettingsButtonClickEvent", "SettingsScreen.EnableMusicClickEvent");
+        Assert.False(AudioManager.SharedInstance.IsMusicEnabled());
+        Game.Run("SettingsScreen.EnableMusicClickEvent", "SettingsScreen.LogoutClickEvent", "frames 100");
+        Assert.True(AudioManager.SharedInstance.IsMusicEnabled());
+        Assert.True(Data.IsGuestUser);
+    }
+
+    [Fact]
+    public void MyAccountRenamesTheAvatarAndChangesTheLanguage()
+    {
+        Game.NewGuest();
+        Game.Run("ChapterScreen.SettingsButtonClickEvent", "SettingsScreen.MyAccountClickEvent", "frames 10", "MyAccountScreen.inputFieldUserName=Kim");
+        Assert.Contains("txtBody=Your name is updated.", Game.Run("MyAccountScreen.UpdateUserName inputFieldUserName", "frames 10"));
+        Assert.Equal("Kim", Data.Username);
+        Game.Run("PopupScreen.OkClickEvent", "MyAccountScreen.ChangeLanguageClickEvent", "LanguageScreen.LanguageClickEvent 1");
+        Assert.Equal("fr", Utils.GetLocaleCode());
+        Assert.Contains("/fr/", RestApi.getAPI_GetFaqList());
+        Game.Run("MyAccountScreen.ChangeLanguageClickEvent", "LanguageScreen.LanguageClickEvent 0");
+    }
+
+    [Fact]
+    public void MyAccountDeletesTheAccount()
+    {
+        Game.NewGuest();
+        string email = Game.SignUp();
+        Game.Run("MyAccountScreen.deleteAccountThisGame=true", "MyAccountScreen.DeleteAccountClickEvent", "PopupScreen.OkClickEvent", "frames 100");
+        Assert.True(Data.IsGuestUser);
+        string shown = Game.Run("LoginScreen.inputEmailAddress=" + email, "LoginScreen.inputPassword=secret12", "LoginScreen.SignInWithWelsanoAccountClickEvent", "frames 20");
+        Assert.Contains("txtBody=Wrong e-mail or password.", shown);
+    }
+
+    [Fact]
+    public void SupportListsTheFaqAndSendsAMessage()
+    {
+        Game.NewGuest();
+        Assert.Contains("txtQuestion=How do I get energy?", Game.Run("SettingsScreen.SupportClickEvent", "frames 20"));
+        string shown = Game.Run("SupportScreen.SupportSelectionClickEvent 0", "SupportSubScreen.inputEmail=a@mail.test",
+            "SupportSubScreen.inputMessage=Hello", "SupportSubScreen.SendClickEvent");
+        Assert.Contains("txtBody=Your message is sent.", shown);
+    }
+
+    [Fact]
+    public void LoggedUserIsKeptBetweenStarts()
+    {
+        Game.NewGuest();
+        string email = Game.SignUp();
+        string header = Data.buildAuthDict()["Authorization"];
+        Game.Restart();
+        var kept = new GameData();
+        Assert.True(kept.IsUserPersisted());
+        Assert.Equal(email, kept.EmailId);
+        Assert.Equal(header, kept.buildAuthDict()["Authorization"]);
+        Game.Run("MyAccountScreen.LoadUserName", "frames 10");
+        Assert.True(Data.IsUserLoggedIn());
+        Assert.Equal(2, Data.EnergyDaily + Data.EnergyPremium);
     }
 }
