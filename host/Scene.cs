@@ -44,6 +44,7 @@ public static class Scene
     {
         var canvas = new GameObject("UICanvas", typeof(RectTransform));
         canvas.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
+        Element(typeof(Animation), "Panel", canvas.transform).tag = "Panel"; // the skin chooser finds its panel by tag
         var pool = new GameObject("Pool");
         pool.SetActive(false);
         Spawner.Prefabs["SeasonData"] = Element(typeof(DisplaySeason), "SeasonData", pool.transform);
