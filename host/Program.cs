@@ -67,9 +67,11 @@ public static class Program
     /// <summary>Clicks the n-th active button (from 0) whose object's name starts with the given name.</summary>
     static void Click(string[] nameAndIndex)
     {
-        Scene.Screens.Values.SelectMany(s => s.GetComponentsInChildren<Button>())
+        Button button = Scene.Screens.Values.SelectMany(s => s.GetComponentsInChildren<Button>())
             .Where(b => b.gameObject.activeInHierarchy && b.name.StartsWith(nameAndIndex[0]))
-            .ElementAt(nameAndIndex.Length > 1 ? int.Parse(nameAndIndex[1]) : 0).onClick.Invoke();
+            .ElementAt(nameAndIndex.Length > 1 ? int.Parse(nameAndIndex[1]) : 0);
+        UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(button.gameObject);
+        button.onClick.Invoke();
         Engine.Frames(5);
     }
 

@@ -69,6 +69,15 @@ public static class Scene
         var play = Get<GamePlayScreen>();
         foreach (var typer in new[] { play.textNPCMiddleTextTyper, play.textNarrativeTextTyper, play.mePanelTextTyper, play.mePanelThoughtsTextTyper })
             typer.PrintCompleted.AddListener(play.OnTypeTextCompleted);
+        var dress = Get<DressManager>();
+        foreach (var part in new[] { "Hair", "Shorts", "Shirt", "Jacket" }) // the preview's clothing buttons, found by their names
+            for (int i = 0; i < 3; i++)
+            {
+                int n = i;
+                var button = new GameObject(part + i, typeof(RectTransform), typeof(Image), typeof(Button));
+                button.transform.SetParent(dress.transform);
+                button.GetComponent<Button>().onClick.AddListener(() => dress.DressUp(n));
+            }
         foreach (var screen in Screens.Values) screen.gameObject.SetActive(true);
     }
 
@@ -105,7 +114,7 @@ public static class Scene
                 if (prefabs != null && prefabs.TryGetValue(f.Name, out var prefab)) make = i => prefab;
                 else if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
                     make = i => { var go = Element(type, f.Name + (f.FieldType.IsArray ? i.ToString() : string.Empty), target.transform); return type == typeof(GameObject) ? go : (object)go.GetComponent(type); };
-                else if (type == typeof(Sprite)) make = i => new Sprite { name = f.Name, texture = new Texture2D(1, 1) };
+                else if (type == typeof(Sprite)) make = i => new Sprite { name = f.Name + (f.FieldType.IsArray ? i.ToString() : string.Empty), texture = new Texture2D(1, 1) };
                 if (make == null) continue;
                 if (!f.FieldType.IsArray) { f.SetValue(target, make(0)); continue; }
                 var array = Array.CreateInstance(type, 8);

@@ -230,7 +230,7 @@ public class EndOfChapter : MonoBehaviour
     {
         if (buttonsEnabled)
         {
-            GameManager.instance.SwitchTo(GameManager.GAMESTATE_CHAPTER_TITLE, nextChapterValue);
+            GameManager.instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS, 1);
         }
     }
 }

@@ -97,8 +97,12 @@ public class JobTests
         Game.NewGuest();
         PlayChapterOne();
         Assert.Contains("textThanks=Thank you!", Game.Run("EndOfChapter.BtnLikeClicked"));
-        Assert.Contains("[GamePlayPhoneCall]", Game.Run("EndOfChapter.BtnNextChapterClicked", "frames 60"));
+        Assert.Contains("textTitle=Chapter 2 | textDesc=The call", Game.Run("EndOfChapter.BtnNextChapterClicked"));
+        Assert.Contains("[GamePlayPhoneCall]", Game.Run("frames 60"));
         Assert.Contains("txtMessages=Anna: Meet me tonight.", Game.Run("GamePlayScreen.OnPointerClick", "frames 30"));
+        Game.Run("GamePlayScreen.OnPointerClick", "frames 30", "GamePlayScreen.OnAnswerButton 1", "frames 30");
+        Assert.Contains("mePanelThoughtsTextTyper=What now?", Game.Run("GamePlayScreen.OnPointerClick", "frames 30"));
+        Assert.Contains("textThanks=Thank you!", Game.Run("EndOfChapter.BtnDislikeClicked", "frames 10"));
     }
 
     [Fact]
@@ -117,16 +121,26 @@ public class JobTests
     }
 
     [Fact]
+    public void DressUpPreviewTakesTheSkinAndTheClickedClothes()
+    {
+        Game.Run("DressManager.OnAvatarColorClicked 2", "click Hair 1", "click Shirt 2");
+        var dress = Scene.Get<DressManager>();
+        Image Model(string name) { return (Image)typeof(DressManager).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dress); }
+        Assert.Equal(new[] { "dummySkin2", "spriteHair1", "spriteShirts2" }, new[] { "dummy", "modelHair", "modelTop" }.Select(f => Model(f).sprite.name));
+        Assert.Equal(new[] { true, false }, dress.GetComponentsInChildren<Button>().Where(b => b.name == "Hair1" || b.name == "Shirt2").Select(b => b.interactable));
+    }
+
+    [Fact]
     public void FreeEnergyFromTheCalendarOnceADayWithAVideoAndFromTheChest()
     {
         Game.NewGuest();
-        Game.Run("ChapterScreen.MenuButtonClickEvent", "MenuScreen.FreeApClickEvent", "frames 30");
+        Assert.Contains("txtCalendarRewardBonus=1", Game.Run("ChapterScreen.MenuButtonClickEvent", "MenuScreen.FreeApClickEvent", "frames 30"));
         Assert.Contains("txtBody=Watch a video for 2 more energy?", Game.Run("FreeApScreen.ClaimCalendarChestClickEvent"));
         Game.Run("PopupScreen.OkClickEvent", "frames 80");
-        Assert.Equal(2 + 1 + 2, Data.EnergyDaily + Data.EnergyPremium);
+        Assert.Equal(2 + 1 + 1 + 2, Data.EnergyDaily + Data.EnergyPremium);
         Assert.DoesNotContain("[PopupScreen]", Game.Run("FreeApScreen.ClaimCalendarChestClickEvent"));
         Game.Run("FreeApScreen.OpenSafeWinsClickEvent", "frames 120");
-        Assert.Equal(2 + 1 + 2 + 2, Data.EnergyDaily + Data.EnergyPremium);
+        Assert.Equal(2 + 1 + 1 + 2 + 2, Data.EnergyDaily + Data.EnergyPremium);
     }
 
     [Fact]

@@ -21,7 +21,7 @@ namespace GameServerStandIn
         public int id;
         public string email = string.Empty, password, username = string.Empty, adId, facebookId;
         public bool guest;
-        public int energyDaily, energyPremium, chapterId = 1, sceneIndex = -1, calendarDay;
+        public int energyDaily, energyPremium, chapterId = 1, sceneIndex = -1, calendarDay, lastCompleted;
         public DateTime calendarClaimedAt = DateTime.MinValue, chestOpenedAt = DateTime.MinValue;
         public readonly HashSet<int> completed = new HashSet<int>();
         public readonly Dictionary<int, int> likes = new Dictionary<int, int>();
@@ -286,13 +286,14 @@ namespace GameServerStandIn
                     return Answer(account, Scene(chapter, next));
                 }
                 account.completed.Add(account.chapterId);
+                account.lastCompleted = account.chapterId;
                 account.sceneIndex = -1;
                 if (chapter["next"].Type != JTokenType.Null) account.chapterId = (int)chapter["next"];
                 return Answer(account, new JObject { ["events"] = new JObject { ["chapter"] = new JObject { ["state"] = "completed", ["next"] = chapter["next"] } } });
             }
             if (method == "POST" && p[0] == "chapters" && p.Length == 4 && p[2] == "like")
             {
-                account.likes[account.chapterId] = int.Parse(p[3]);
+                account.likes[account.lastCompleted] = int.Parse(p[3]);
                 return Answer(account);
             }
             if (method == "GET" && route == "rewards/1/calendar")
@@ -301,7 +302,7 @@ namespace GameServerStandIn
             {
                 JObject calendar = Calendar(account);
                 if ((int)calendar["timer"] > 0) return Answer(account, null, "The reward of today is already taken.");
-                int energy = (int)calendar["current"]["reward"] + (query["rewardVideo"] == "True" ? (int)calendar["rewardVideo"] : 0);
+                int energy = (int)calendar["current"]["reward"] + (int)calendar["current"]["bonus"] + (query["rewardVideo"] == "True" ? (int)calendar["rewardVideo"] : 0);
                 account.energyDaily += energy;
                 account.calendarDay++;
                 account.calendarClaimedAt = Now();

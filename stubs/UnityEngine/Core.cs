@@ -155,6 +155,20 @@ namespace UnityEngine
             {
                 var p = base.CreateProperty(m, ms); p.Readable = p.Writable = true; return p;
             }
+            protected override JsonObjectContract CreateObjectContract(Type t)
+            {
+                var c = base.CreateObjectContract(t); c.OnDeserializedCallbacks.Add((o, context) => Fill(o, 0)); return c;
+            }
+            /// <summary>As the engine does, a [Serializable] class field that the JSON leaves out is created (to its depth limit of 10).</summary>
+            void Fill(object o, int depth)
+            {
+                if (depth >= 10) return;
+                foreach (FieldInfo f in GetSerializableMembers(o.GetType()))
+                    if (f.GetValue(o) == null && f.FieldType.IsClass && !f.FieldType.IsGenericType && f.FieldType.IsDefined(typeof(SerializableAttribute), false) && f.FieldType.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        object created = Activator.CreateInstance(f.FieldType); f.SetValue(o, created); Fill(created, depth + 1);
+                    }
+            }
         }
         static readonly JsonSerializerSettings settings = new JsonSerializerSettings
         {
