@@ -115,6 +115,7 @@ public class AlreadyHaveWelsanoAccount : MonoBehaviour
 				if(GameManager.instance.getGameData().SetLoggedState(_response)) {					
 					MyAccountScreen.instance.EnableDisableObject(true);
 					MyAccountScreen.instance.CustomInit();
+					ChapterScreen.instance.CustomInit();
 					EnableDisableObject (false);
 
 					GameManager.instance.getGameData().UpdateEnergyInfo(
@@ -251,6 +252,7 @@ public class AlreadyHaveWelsanoAccount : MonoBehaviour
 					// Unlike the e-mail path, this path shows no success popup and does not open
 					// the account screen.
 					GameManager.instance.SwitchTo(3);
+					ChapterScreen.instance.CustomInit();
 					EnableDisableObject (false);
 				}
 				else {

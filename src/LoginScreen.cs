@@ -202,6 +202,7 @@ public class LoginScreen : MonoBehaviour
     public void CloseClickEvent()
     {
         AudioManager.SharedInstance.PlayButtonClickedSound(null);
+        TitleScreen.instance.EnableDisableObject(true);
         EnableDisableObject(false);
     }
 

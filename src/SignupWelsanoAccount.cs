@@ -265,6 +265,7 @@ public class SignupWelsanoAccount : MonoBehaviour {
                     GameManager.instance.UpdateSessionAdsData(curResponse.session.ads);
 
                     GameManager.instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS);
+                    ChapterScreen.instance.CustomInit();
                     EnableDisableObject(false);
 
                     PopupScreen.instance.DisplayPopupClickEvent("", LocalizationManager.SharedInstance.GetValueForKey("ACCOUNT_REGISTERED_SUCCESS"), this, hideSignupScreen: true);

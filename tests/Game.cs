@@ -26,11 +26,18 @@ public class Game : IDisposable
         return Program.Show();
     }
 
-    /// <summary>Starts over on a new device: the player logs out and the splash signs a new guest in.</summary>
-    public static string NewGuest()
+    /// <summary>Starts over on a new device: the player logs out and the splash leads to the title screen.</summary>
+    public static string NewPlayer()
     {
         PlayerPrefs.SetString("_advertising_id", Guid.NewGuid().ToString());
         return Run("PopupScreen.EnableDisableObject false", "SettingsScreen.LogoutClickEvent", "frames 100");
+    }
+
+    /// <summary>A new player who plays as a guest.</summary>
+    public static string NewGuest()
+    {
+        NewPlayer();
+        return Run("TitleScreen.PlayAsGuestClickEvent", "frames 20");
     }
 
     /// <summary>Signs the player up with a new e-mail and the given password; gives the e-mail.</summary>

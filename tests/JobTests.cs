@@ -23,23 +23,38 @@ public class JobTests
     }
 
     [Fact]
-    public void SplashLoadsConfigurationLogsInAGuestAndShowsTheChapters()
+    public void SplashLoadsConfigurationAndTheTitleScreenPlaysAsAGuest()
     {
-        Assert.Contains("[ChapterScreen]", Game.NewGuest());
+        Assert.Contains("[TitleScreen]", Game.NewPlayer());
         Assert.NotNull(Data.GetBigConfig());
+        Assert.Contains("[ChapterScreen]", Game.Run("TitleScreen.PlayAsGuestClickEvent", "frames 20"));
         Assert.True(Data.IsUserLoggedIn() && Data.IsGuestUser);
+        Assert.Contains("inputFieldUserName=Player" + Data.GetAvatarId(), Game.Run("ChapterScreen.SettingsButtonClickEvent", "SettingsScreen.MyAccountClickEvent", "frames 10"));
+    }
+
+    /// <summary>Logs in from the title screen with the e-mail and password, as LoginScreen does.</summary>
+    static string LogIn(string email, string password = "secret12")
+    {
+        return Game.Run("TitleScreen.LoginClickEvent", "LoginScreen.inputEmailAddress=" + email,
+            "LoginScreen.inputPassword=" + password, "LoginScreen.SignInWithWelsanoAccountClickEvent", "frames 20");
     }
 
     [Fact]
-    public void LoginWithEmailAndPassword()
+    public void LoginWithEmailAndPasswordShowsTheAccountsChapters()
     {
         Game.NewGuest();
-        string email = Game.SignUp();
+        string played = Game.SignUp();
+        PlayChapterOne();
         Game.NewGuest();
-        string shown = Game.Run("LoginScreen.EnableDisableObject true", "LoginScreen.inputEmailAddress=" + email,
-            "LoginScreen.inputPassword=secret12", "LoginScreen.SignInWithWelsanoAccountClickEvent", "frames 20");
+        string fresh = Game.SignUp();
+        Game.NewPlayer();
+        string shown = LogIn(played);
         Assert.Contains("txtBody=You are logged in.", shown);
-        Assert.Equal(email, Data.EmailId);
+        Assert.Contains("1 The letter (completed)", shown);
+        Assert.Equal(played, Data.EmailId);
+        Game.NewPlayer();
+        Assert.DoesNotContain("(completed)", LogIn(fresh));
+        Assert.Equal(fresh, Data.EmailId);
     }
 
     [Fact]
@@ -56,8 +71,8 @@ public class JobTests
     [Fact]
     public void FacebookLogin()
     {
-        Game.NewGuest();
-        Assert.Contains("txtBody=You are logged in.", Game.Run("LoginScreen.LoginWithFacebookClickEvent", "frames 20"));
+        Game.NewPlayer();
+        Assert.Contains("txtBody=You are logged in.", Game.Run("TitleScreen.LoginClickEvent", "LoginScreen.LoginWithFacebookClickEvent", "frames 20"));
         Assert.False(Data.IsGuestUser);
     }
 
@@ -150,9 +165,9 @@ public class JobTests
         Game.SignUp();
         Game.Run("ChapterScreen.SettingsButtonClickEvent", "SettingsScreen.EnableMusicClickEvent");
         Assert.False(AudioManager.SharedInstance.IsMusicEnabled());
-        Game.Run("SettingsScreen.EnableMusicClickEvent", "SettingsScreen.LogoutClickEvent", "frames 100");
+        Assert.Contains("[TitleScreen]", Game.Run("SettingsScreen.EnableMusicClickEvent", "SettingsScreen.LogoutClickEvent", "frames 100"));
         Assert.True(AudioManager.SharedInstance.IsMusicEnabled());
-        Assert.True(Data.IsGuestUser);
+        Assert.False(Data.IsUserLoggedIn());
     }
 
     [Fact]
@@ -174,9 +189,8 @@ public class JobTests
         Game.NewGuest();
         string email = Game.SignUp();
         Game.Run("MyAccountScreen.deleteAccountThisGame=true", "MyAccountScreen.DeleteAccountClickEvent", "PopupScreen.OkClickEvent", "frames 100");
-        Assert.True(Data.IsGuestUser);
-        string shown = Game.Run("LoginScreen.inputEmailAddress=" + email, "LoginScreen.inputPassword=secret12", "LoginScreen.SignInWithWelsanoAccountClickEvent", "frames 20");
-        Assert.Contains("txtBody=Wrong e-mail or password.", shown);
+        Assert.False(Data.IsUserLoggedIn());
+        Assert.Contains("txtBody=Wrong e-mail or password.", LogIn(email));
     }
 
     [Fact]

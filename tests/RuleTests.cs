@@ -5,15 +5,35 @@ using Xunit;
 public class RuleTests
 {
     [Fact]
-    public void LoginRefusesAnEmptyFieldAndAWrongPasswordAndOffersPasswordRecovery()
+    public void LoginRefusesAnEmptyFieldAndAWrongPasswordAndRecoversAKnownEmail()
     {
         Game.NewGuest();
         string email = Game.SignUp();
-        Game.NewGuest();
-        Assert.Contains("txtBody=E-mail and password can't be empty.", Game.Run("LoginScreen.inputEmailAddress=" + email, "LoginScreen.inputPassword=", "LoginScreen.SignInWithWelsanoAccountClickEvent"));
+        Game.NewPlayer();
+        Assert.Contains("txtBody=E-mail and password can't be empty.", Game.Run("TitleScreen.LoginClickEvent", "LoginScreen.inputEmailAddress=" + email, "LoginScreen.inputPassword=", "LoginScreen.SignInWithWelsanoAccountClickEvent"));
         Assert.Contains("txtBody=Wrong e-mail or password.", Game.Run("LoginScreen.inputPassword=wrong12", "LoginScreen.SignInWithWelsanoAccountClickEvent", "frames 20"));
-        Assert.True(GameManager.instance.getGameData().IsGuestUser);
-        Assert.Contains("[RecoverPasswordScreen]", Game.Run("PopupScreen.OkClickEvent", "LoginScreen.RecoverAPasswordClickEvent"));
+        Assert.False(GameManager.instance.getGameData().IsUserLoggedIn());
+        Assert.Contains("txtBody=The e-mail can't be empty.", Game.Run("PopupScreen.OkClickEvent", "LoginScreen.RecoverAPasswordClickEvent", "RecoverPasswordScreen.SendClickEvent"));
+        Assert.Contains("txtBody=No account has this e-mail.", Game.Run("PopupScreen.OkClickEvent", "RecoverPasswordScreen.inputEmailAddress=x" + email, "RecoverPasswordScreen.SendClickEvent"));
+        string sent = Game.Run("PopupScreen.OkClickEvent", "RecoverPasswordScreen.inputEmailAddress=" + email, "RecoverPasswordScreen.SendClickEvent");
+        Assert.Contains("txtBody=A message to reset your password is sent to your e-mail.", sent);
+        Assert.Contains("[LoginScreen]", sent);
+        Assert.Contains("[TitleScreen]", Game.Run("PopupScreen.OkClickEvent", "LoginScreen.CloseClickEvent"));
+    }
+
+    [Fact]
+    public void SigningInFromMyAccountShowsThatAccountsChapters()
+    {
+        Game.NewGuest();
+        string email = Game.SignUp();
+        JobTests.PlayChapterOne();
+        Game.NewGuest();
+        Game.Run("ChapterScreen.SettingsButtonClickEvent", "SettingsScreen.MyAccountClickEvent", "frames 10", "MyAccountScreen.AlreadyWelsanoAccountClickEvent",
+            "AlreadyHaveWelsanoAccount.inputEmailAddress=" + email, "AlreadyHaveWelsanoAccount.inputPassword=secret12", "AlreadyHaveWelsanoAccount.SignInWithWelsanoAccountClickEvent", "frames 20");
+        Assert.Contains("1 The letter (completed)", Game.Run("PopupScreen.OkClickEvent", "MyAccountScreen.CloseClickEvent", "frames 10"));
+        Game.NewGuest();
+        Game.Run("ChapterScreen.SettingsButtonClickEvent", "SettingsScreen.MyAccountClickEvent", "frames 10", "MyAccountScreen.AlreadyWelsanoAccountClickEvent");
+        Assert.Contains("[ChapterScreen]", Game.Run("AlreadyHaveWelsanoAccount.LoginWithFacebookClickEvent", "frames 20"));
     }
 
     [Fact]

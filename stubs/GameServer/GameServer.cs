@@ -2,8 +2,8 @@
 // RestApi builds (<root>/<locale>/game/<domain>/<path>). Accounts, energy, chapter progress,
 // rewards and outfits are kept in memory, and in a state file between starts, and computed from
 // what the game sends; chapters, items, FAQ and the configuration come from data.json beside it;
-// support messages are printed. Images are blank placeholders and the localization files are read
-// from the game's Resources folder.
+// support messages and password recoveries are printed. Images are blank placeholders and the
+// localization files are read from the game's Resources folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -213,6 +213,10 @@ namespace GameServerStandIn
                     if (user == null || user.password != (string)input["password"]) return Answer(null, null, "Wrong e-mail or password.");
                     return Login(user);
                 }
+                case "POST auth/basic/password":
+                    if (!accounts.Values.Any(a => !a.guest && a.email == (string)input["email"])) return Answer(null, null, "No account has this e-mail.");
+                    Console.WriteLine("Password recovery sent to " + input["email"]);
+                    return Answer(null);
                 case "DELETE auth/basic":
                     if (auth != null) tokens.Remove(auth.Replace("Bearer ", string.Empty));
                     return Answer(null);

@@ -1,6 +1,6 @@
 /*
- * The screens that the other screens open: title (signs a new player in as a guest and goes on to
- * the chapters), update popup, promoted game, password recovery, language, support form,
+ * The screens that the other screens open: title (a new player plays as a guest or opens the login
+ * screen), update popup, promoted game, password recovery, language, support form,
  * memories, our games, in-game options and the bank. Each keeps its instance for the others.
  */
 using System;
@@ -23,10 +23,16 @@ public class TitleScreen : MonoBehaviour
     public void EnableDisableObject(bool value)
     {
         gameObject.SetActive(value);
-        if (value && !GameManager.instance.getGameData().IsUserLoggedIn()) LoginGuest();
     }
 
-    void LoginGuest()
+    public void LoginClickEvent()
+    {
+        LoginScreen.instance.EnableDisableObject(true);
+        EnableDisableObject(false);
+    }
+
+    /// <summary>Plays as a guest: the guest login, then the chapters.</summary>
+    public void PlayAsGuestClickEvent()
     {
         CSRequestHelper currentRequest = new CSRequestHelper { Uri = RestApi.getAPI_LoginGuest(), Method = "GET" };
         ClientServerManager.SendServerCall<string>(currentRequest, (response) => {
@@ -35,6 +41,7 @@ public class TitleScreen : MonoBehaviour
                 if (GameManager.instance.getGameData().SetLoggedState(curResponse)) {
                     GameManager.instance.getGameData().UpdateEnergyInfo(curResponse.session.avatar.energy_daily, curResponse.session.avatar.energy_premium);
                     GameManager.instance.UpdateSessionAdsData(curResponse.session.ads);
+                    GameManager.instance.LoadOurGamesAndPictureData();
                     GameManager.instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS);
                 }
             }
@@ -103,9 +110,11 @@ public class PromoteGame : MonoBehaviour
     }
 }
 
+/// <summary>Sends the typed e-mail to the password recovery and shows the server's answer.</summary>
 public class RecoverPasswordScreen : MonoBehaviour
 {
     public static RecoverPasswordScreen instance;
+    public InputField inputEmailAddress;
 
     void Awake()
     {
@@ -116,6 +125,37 @@ public class RecoverPasswordScreen : MonoBehaviour
     public void EnableDisableObject(bool value)
     {
         gameObject.SetActive(value);
+    }
+
+    public void SendClickEvent()
+    {
+        if (string.IsNullOrEmpty(inputEmailAddress.text))
+        {
+            PopupScreen.instance.DisplayPopupClickEvent(LocalizationManager.SharedInstance.GetValueForKey("ERROR", false),
+                LocalizationManager.SharedInstance.GetValueForKey("EMAIL_CANT_BE_EMPTY", false), this, true, true);
+            return;
+        }
+        CSRequestHelper currentRequest = new CSRequestHelper
+        {
+            Uri = RestApi.getAPI_recoverPassword(),
+            Method = "POST",
+            Body = new LoginResponse.WelsanoLoginInputParams { email = inputEmailAddress.text }
+        };
+        ClientServerManager.SendServerCall<string>(currentRequest, (response) => {
+            poco.BaseRootObject curResponse = JsonUtility.FromJson<poco.BaseRootObject>(response);
+            if (GameManager.instance.Response_HasErrors(curResponse)) {
+                GameManager.instance.Response_ShowErrors(string.Empty, curResponse, false);
+                return;
+            }
+            CloseClickEvent();
+            PopupScreen.instance.DisplayPopupClickEvent(string.Empty, LocalizationManager.SharedInstance.GetValueForKey("PASSWORD_RECOVERY_SENT", false), (button) => { });
+        });
+    }
+
+    public void CloseClickEvent()
+    {
+        LoginScreen.instance.EnableDisableObject(true);
+        EnableDisableObject(false);
     }
 }
 
