@@ -393,9 +393,8 @@ public class MyAccountScreen : MonoBehaviour
 
     public void UpdateUserName(InputField inputField)
     {
-        // The loading panel is shown before the empty check; with an empty field, no request is
-        // sent.
-        LoadingPanel.instance.EnableDisableObject(true, false);
+        // The loading panel is shown only with a name, as only then is a request sent.
+        if (inputField.text != string.Empty) LoadingPanel.instance.EnableDisableObject(true, false);
 
         if (inputField.text != string.Empty)
         {

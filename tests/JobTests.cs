@@ -77,13 +77,38 @@ public class JobTests
     }
 
     [Fact]
-    public void MenuOpensBankFreeEnergyMemoriesAndDressUp()
+    public void MenuOpensBankFreeEnergyAndDressUp()
     {
         Game.NewGuest();
         Assert.Contains("[InAppPurchaseScreen]", Game.Run("ChapterScreen.MenuButtonClickEvent", "MenuScreen.BankClickEvent"));
         Assert.Contains("[FreeApScreen]", Game.Run("ChapterScreen.MenuButtonClickEvent", "MenuScreen.FreeApClickEvent", "frames 20"));
-        Assert.Contains("[PicturePageScreen]", Game.Run("ChapterScreen.MenuButtonClickEvent", "MenuScreen.MemoriesClickEvent"));
         Assert.Contains("headerText=Outfit", Game.Run("ChapterScreen.MenuButtonClickEvent", "MenuScreen.DressUpClickEvent", "frames 50"));
+    }
+
+    [Fact]
+    public void MemoriesShowThePicturesOfTheCompletedChapters()
+    {
+        Game.NewGuest();
+        Assert.DoesNotContain("txtTitle=The letter", Game.Run("ChapterScreen.MenuButtonClickEvent", "MenuScreen.MemoriesClickEvent", "frames 10"));
+        Assert.Contains("[ChapterScreen]", Game.Run("PicturePageScreen.CloseClickEvent"));
+        PlayChapterOne();
+        string shown = Game.Run("EndOfChapter.BtnBackToChaptersClicked", "frames 20", "ChapterScreen.MenuButtonClickEvent", "MenuScreen.MemoriesClickEvent", "frames 10");
+        Assert.Contains("[PicturePageScreen] txtTitle=The letter", shown);
+        Assert.DoesNotContain("The call", shown);
+        Game.Run("PicturePageScreen.CloseClickEvent");
+    }
+
+    [Fact]
+    public void InGameOptionsToggleTheSoundAndGiveTapsBackToTheGame()
+    {
+        Game.NewGuest();
+        Game.Run("ChapterScreen.PlayButtonClickEvent", "frames 50", "GamePlayScreen.GamesOptionsClickEvent", "GameOptionsScreen.EnableSoundClickEvent");
+        Assert.False(AudioManager.SharedInstance.IsSfxEnabled());
+        string scene = Game.Run("frames 30");
+        Assert.Equal(scene, Game.Run("GamePlayScreen.OnPointerClick", "frames 30"));
+        string closed = Game.Run("GameOptionsScreen.EnableSoundClickEvent", "GameOptionsScreen.CloseClickEvent");
+        Assert.NotEqual(closed, Game.Run("GamePlayScreen.OnPointerClick", "frames 30"));
+        Assert.True(AudioManager.SharedInstance.IsSfxEnabled());
     }
 
     [Fact]
@@ -177,10 +202,10 @@ public class JobTests
         Game.Run("ChapterScreen.SettingsButtonClickEvent", "SettingsScreen.MyAccountClickEvent", "frames 10", "MyAccountScreen.inputFieldUserName=Kim");
         Assert.Contains("txtBody=Your name is updated.", Game.Run("MyAccountScreen.UpdateUserName inputFieldUserName", "frames 10"));
         Assert.Equal("Kim", Data.Username);
-        Game.Run("PopupScreen.OkClickEvent", "MyAccountScreen.ChangeLanguageClickEvent", "LanguageScreen.LanguageClickEvent 1");
-        Assert.Equal("fr", Utils.GetLocaleCode());
+        Assert.Contains("txtChapterDesc1TopPanel=Chapitre 1", Game.Run("PopupScreen.OkClickEvent", "MyAccountScreen.ChangeLanguageClickEvent", "LanguageScreen.LanguageClickEvent 1", "frames 100"));
         Assert.Contains("/fr/", RestApi.getAPI_GetFaqList());
-        Game.Run("MyAccountScreen.ChangeLanguageClickEvent", "LanguageScreen.LanguageClickEvent 0");
+        Assert.Contains("Language=français", Game.Run("ChapterScreen.SettingsButtonClickEvent", "SettingsScreen.MyAccountClickEvent", "frames 10"));
+        Assert.Contains("txtChapterDesc1TopPanel=Chapter 1", Game.Run("MyAccountScreen.ChangeLanguageClickEvent", "LanguageScreen.LanguageClickEvent 0", "frames 100"));
     }
 
     [Fact]
@@ -198,9 +223,13 @@ public class JobTests
     {
         Game.NewGuest();
         Assert.Contains("txtQuestion=How do I get energy?", Game.Run("SettingsScreen.SupportClickEvent", "frames 20"));
-        string shown = Game.Run("SupportScreen.SupportSelectionClickEvent 0", "SupportSubScreen.inputEmail=a@mail.test",
-            "SupportSubScreen.inputMessage=Hello", "SupportSubScreen.SendClickEvent");
-        Assert.Contains("txtBody=Your message is sent.", shown);
+        foreach (string message in new[] { "Hello", "Thanks" })
+        {
+            string shown = Game.Run("PopupScreen.OkClickEvent", "SupportScreen.SupportSelectionClickEvent 0", "SupportSubScreen.inputEmail=a@mail.test",
+                "SupportSubScreen.inputMessage=" + message, "SupportSubScreen.SendClickEvent");
+            Assert.Contains("txtBody=Your message is sent.", shown);
+            Assert.Contains("[SupportScreen]", shown);
+        }
     }
 
     [Fact]

@@ -60,6 +60,15 @@ public class RuleTests
     }
 
     [Fact]
+    public void AnEmptyNameIsNotSentAndLeavesTheGameUsable()
+    {
+        Game.NewGuest();
+        string shown = Game.Run("ChapterScreen.SettingsButtonClickEvent", "SettingsScreen.MyAccountClickEvent", "frames 10", "MyAccountScreen.inputFieldUserName=", "MyAccountScreen.UpdateUserName inputFieldUserName");
+        Assert.DoesNotContain("[LoadingPanel]", shown);
+        Assert.Contains("[ChapterTitleScreen]", Game.Run("MyAccountScreen.CloseClickEvent", "frames 10", "ChapterScreen.PlayButtonClickEvent"));
+    }
+
+    [Fact]
     public void SupportRefusesAnEmptyMessage()
     {
         Game.NewGuest();

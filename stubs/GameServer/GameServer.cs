@@ -110,7 +110,7 @@ namespace GameServerStandIn
                     Write(ctx, 200, "application/json", File.ReadAllBytes(file));
                     return;
                 }
-                JObject answer = Route(ctx.Request.HttpMethod, route, ctx.Request.QueryString, input, account, auth);
+                JObject answer = Route(ctx.Request.HttpMethod, route, ctx.Request.QueryString, input, account, auth, parts[0]);
                 Write(ctx, 200, "application/json", Encoding.UTF8.GetBytes(answer.ToString(Formatting.None)));
             }
         }
@@ -176,12 +176,16 @@ namespace GameServerStandIn
             return true;
         }
 
-        JObject Route(string method, string route, System.Collections.Specialized.NameValueCollection query, JObject input, Account account, string auth)
+        JObject Route(string method, string route, System.Collections.Specialized.NameValueCollection query, JObject input, Account account, string auth, string locale)
         {
             switch (method + " " + route)
             {
                 case "GET configuration":
-                    return Answer(null, JToken.Parse(Assets(data["configuration"].ToString())));
+                {
+                    JToken configuration = JToken.Parse(Assets(data["configuration"].ToString()));
+                    if (configuration["game"]["ux"]["languages"]["items"].Any(l => (string)l == locale)) configuration["language"] = locale;
+                    return Answer(null, configuration);
+                }
                 case "GET contact/all/faq":
                     return Answer(account, new JObject { ["items"] = data["faq"] });
                 case "POST contact":
@@ -300,6 +304,8 @@ namespace GameServerStandIn
                 account.likes[account.lastCompleted] = int.Parse(p[3]);
                 return Answer(account);
             }
+            if (method == "GET" && route == "collections")
+                return Answer(account, new JObject { ["items"] = new JArray(chapters.Where(c => account.completed.Contains((int)c["id"])).Select(c => JToken.Parse(Assets(c["picture"].ToString())))) });
             if (method == "GET" && route == "rewards/1/calendar")
                 return Answer(account, Calendar(account));
             if (method == "GET" && p[0] == "avatars" && p.Length == 3 && p[2] == "connectRewards")

@@ -1,7 +1,8 @@
 /*
  * The screens that the other screens open: title (a new player plays as a guest or opens the login
- * screen), update popup, promoted game, password recovery, language, support form,
- * memories, our games, in-game options and the bank. Each keeps its instance for the others.
+ * screen), update popup, promoted game, password recovery, language, support form, memories, our
+ * games, in-game options and the bank, and the rows of their lists. Each keeps its instance for
+ * the others.
  */
 using System;
 using System.Collections.Generic;
@@ -176,10 +177,13 @@ public class LanguageScreen : MonoBehaviour
         gameObject.SetActive(value);
     }
 
+    /// <summary>After the pick, My account closes and the splash starts again, fetching the chosen language's texts.</summary>
     public void LanguageClickEvent(int selected)
     {
         OnLanguageSelected?.Invoke(selected);
         EnableDisableObject(false);
+        MyAccountScreen.instance.CloseFromLanguageScreen();
+        GameManager.instance.SwitchTo(GameManager.GAMESTATE_SPLASH);
     }
 }
 
@@ -226,15 +230,24 @@ public class SupportSubScreen : MonoBehaviour
                 return;
             }
             inputMessage.text = string.Empty;
-            EnableDisableObject(false);
+            CloseClickEvent();
             PopupScreen.instance.DisplayPopupClickEvent(string.Empty, LocalizationManager.SharedInstance.GetValueForKey("MESSAGE_SENT", false), this);
         });
     }
+
+    public void CloseClickEvent()
+    {
+        EnableDisableObject(false);
+        SupportScreen.instance.OpenSupportScreen();
+    }
 }
 
+/// <summary>The memories: the pictures of the player's completed chapters, loaded from the server on opening.</summary>
 public class PicturePageScreen : MonoBehaviour
 {
     public static PicturePageScreen instance;
+    public Transform pictureParent;
+    readonly List<GameObject> spawnObjects = new List<GameObject>();
 
     void Awake()
     {
@@ -245,6 +258,30 @@ public class PicturePageScreen : MonoBehaviour
     public void OpenPictureScreen()
     {
         gameObject.SetActive(true);
+        foreach (GameObject spawned in spawnObjects) Spawner.Destroy(spawned);
+        spawnObjects.Clear();
+        CSRequestHelper currentRequest = new CSRequestHelper { Uri = RestApi.getAPI_GetPictureList(), Method = "GET", Headers = GameManager.instance.getGameData().buildAuthDict() };
+        ClientServerManager.SendServerCall<string>(currentRequest, (response) => {
+            PictureListResponse.RootObject curResponse = JsonUtility.FromJson<PictureListResponse.RootObject>(response);
+            if (GameManager.instance.Response_IsLoggedOut(curResponse)) return;
+            if (GameManager.instance.Response_HasErrors(curResponse)) {
+                GameManager.instance.Response_ShowErrors(string.Empty, curResponse);
+                return;
+            }
+            foreach (PictureListResponse.Picture picture in curResponse.payload.items) {
+                GameObject spawned = Spawner.Spawn("Picture");
+                spawned.GetComponent<DisplayPicture>().DisplayPictureData(picture);
+                spawned.transform.SetParent(pictureParent);
+                spawnObjects.Add(spawned);
+            }
+        });
+    }
+
+    public void CloseClickEvent()
+    {
+        ChapterScreen.instance.EnableDisableObject(true);
+        ChapterScreen.instance.Invoke("UpdateOpenChildObject", 0.15f);
+        gameObject.SetActive(false);
     }
 }
 
@@ -271,6 +308,8 @@ namespace Assets.Scripts.Managers
     public class GameOptionsScreen : MonoBehaviour
     {
         public static GameOptionsScreen instance;
+        public Toggle musicToggle;
+        public Toggle soundToggle;
 
         void Awake()
         {
@@ -280,7 +319,28 @@ namespace Assets.Scripts.Managers
 
         public void OpenSettingsScreen()
         {
+            musicToggle.isOn = AudioManager.SharedInstance.IsMusicEnabled();
+            soundToggle.isOn = AudioManager.SharedInstance.IsSfxEnabled();
             gameObject.SetActive(true);
+        }
+
+        public void EnableMusicClickEvent()
+        {
+            AudioManager.SharedInstance.ToggleMusicSettings();
+            AudioManager.SharedInstance.PlayButtonClickedSound();
+        }
+
+        public void EnableSoundClickEvent()
+        {
+            AudioManager.SharedInstance.ToggleSfxSettings();
+            AudioManager.SharedInstance.PlayButtonClickedSound();
+        }
+
+        /// <summary>Gives taps back to the game.</summary>
+        public void CloseClickEvent()
+        {
+            gameObject.SetActive(false);
+            GamePlayScreen.instance.UpdateOpenChildObject();
         }
     }
 }
@@ -319,6 +379,21 @@ public class DisplaySeason : MonoBehaviour
     {
         txtGroupName.text = string.Empty;
         txtChapters.text = string.Empty;
+    }
+}
+
+/// <summary>One picture of the memories with its title.</summary>
+public class DisplayPicture : MonoBehaviour
+{
+    public Text txtTitle;
+    public Image image;
+
+    public void DisplayPictureData(PictureListResponse.Picture picture)
+    {
+        txtTitle.text = picture.title;
+        AssetCache.instance.EnqueueOneResAndWait(Utils.UrlAsKey(picture.image), picture.image, (bool success) => {
+            if (success) image.sprite = AssetCache.instance.LoadSprite(Utils.UrlAsKey(picture.image));
+        }, false);
     }
 }
 

@@ -401,6 +401,28 @@ namespace GetUserName
     }
 }
 
+namespace PictureListResponse
+{
+    [Serializable]
+    public class RootObject : poco.BaseRootObject
+    {
+        public Payload payload;
+    }
+
+    [Serializable]
+    public class Payload
+    {
+        public List<Picture> items;
+    }
+
+    [Serializable]
+    public class Picture
+    {
+        public string title;
+        public string image;
+    }
+}
+
 namespace GetContactFAQ
 {
     [Serializable]
