@@ -50,6 +50,7 @@ public static class Scene
         Spawner.Prefabs["SeasonData"] = Element(typeof(DisplaySeason), "SeasonData", pool.transform);
         Spawner.Prefabs["FAQ"] = Element(typeof(DisplayFAQQuestion), "FAQ", pool.transform);
         Spawner.Prefabs["Picture"] = Element(typeof(DisplayPicture), "Picture", pool.transform);
+        Spawner.Prefabs["Offer"] = Element(typeof(DisplayOffer), "Offer", pool.transform);
         Spawner.Prefabs["ButtonCloth"] = Element(typeof(ButtonCloth), "ButtonCloth", pool.transform);
         foreach (var name in new[] { "InGameAvatarElement", "BodyElement", "ButtonItemCategory" })
             Spawner.Prefabs[name] = Element(typeof(Image), name, pool.transform);

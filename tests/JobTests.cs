@@ -77,12 +77,23 @@ public class JobTests
     }
 
     [Fact]
-    public void MenuOpensBankFreeEnergyAndDressUp()
+    public void MenuOpensFreeEnergyAndDressUp()
     {
         Game.NewGuest();
-        Assert.Contains("[InAppPurchaseScreen]", Game.Run("ChapterScreen.MenuButtonClickEvent", "MenuScreen.BankClickEvent"));
         Assert.Contains("[FreeApScreen]", Game.Run("ChapterScreen.MenuButtonClickEvent", "MenuScreen.FreeApClickEvent", "frames 20"));
         Assert.Contains("headerText=Outfit", Game.Run("ChapterScreen.MenuButtonClickEvent", "MenuScreen.DressUpClickEvent", "frames 50"));
+    }
+
+    [Fact]
+    public void BankShowsTheOffersRefusesAnUnpaidPurchaseAndClosesBackToTheChaptersOrTheGame()
+    {
+        Game.NewGuest();
+        Assert.Contains("txtName=A handful of energy | txtPrice=0.99 EUR | txtEnergy=5", Game.Run("ChapterScreen.MenuButtonClickEvent", "MenuScreen.BankClickEvent", "frames 10"));
+        Assert.Contains("txtBody=The purchase was not paid: nothing is added.", Game.Run("click Offer 1", "frames 10"));
+        Assert.Equal(2, Data.EnergyDaily + Data.EnergyPremium);
+        Assert.Contains("[ChapterScreen]", Game.Run("PopupScreen.OkClickEvent", "InAppPurchaseScreen.CloseClickEvent", "frames 10"));
+        Game.Run("ChapterScreen.PlayButtonClickEvent", "frames 50", "GamePlayScreen.InAppClickEvent", "frames 10", "InAppPurchaseScreen.CloseClickEvent");
+        Assert.Contains("textNPCMiddleTextTyper=It is from your brother.", Game.Run("GamePlayScreen.OnPointerClick", "frames 30"));
     }
 
     [Fact]

@@ -55,6 +55,8 @@ public class RuleTests
         Game.Run("ChapterScreen.MenuButtonClickEvent", "MenuScreen.DressUpClickEvent", "frames 50", "click ButtonItemCategory 1",
             "click ButtonCloth 1", "DressUpPopupScreen.OkayClickEvent", "frames 10", "click ButtonItemCategory 2");
         Assert.Contains("[InAppPurchaseScreen]", Game.Run("click ButtonCloth 1"));
+        Game.Run("InAppPurchaseScreen.CloseClickEvent");
+        Assert.False(Assets.Scripts.DressUp.DressUpScreen.isOpenChildObject);
         Assert.Contains("txtBody=You are out of energy. Visit the bank?", Game.Run("DressUpScreen.CloseClickEvent", "frames 20", "ChapterScreen.PlayButtonClickEvent", "frames 50"));
         Assert.DoesNotContain("[GamePlayScreen]", Game.Run("PopupScreen.CancelClickEvent", "frames 20"));
     }
@@ -66,6 +68,17 @@ public class RuleTests
         string shown = Game.Run("ChapterScreen.SettingsButtonClickEvent", "SettingsScreen.MyAccountClickEvent", "frames 10", "MyAccountScreen.inputFieldUserName=", "MyAccountScreen.UpdateUserName inputFieldUserName");
         Assert.DoesNotContain("[LoadingPanel]", shown);
         Assert.Contains("[ChapterTitleScreen]", Game.Run("MyAccountScreen.CloseClickEvent", "frames 10", "ChapterScreen.PlayButtonClickEvent"));
+    }
+
+    [Fact]
+    public void APaidPurchaseAddsTheOffersEnergy()
+    {
+        Game.NewGuest();
+        ThirdParty.StoreWrappers.StoreWrapper.SharedInstance.Pay = productId => true;
+        Game.Run("ChapterScreen.MenuButtonClickEvent", "MenuScreen.BankClickEvent", "frames 10", "click Offer 1", "frames 10");
+        ThirdParty.StoreWrappers.StoreWrapper.SharedInstance.Pay = productId => false;
+        Assert.Equal(2 + 30, GameManager.instance.getGameData().EnergyDaily + GameManager.instance.getGameData().EnergyPremium);
+        Game.Run("InAppPurchaseScreen.CloseClickEvent");
     }
 
     [Fact]

@@ -304,6 +304,16 @@ namespace GameServerStandIn
                 account.likes[account.lastCompleted] = int.Parse(p[3]);
                 return Answer(account);
             }
+            if (p[0] == "bank" && p.Length == 4)
+            {
+                if (method == "GET") return Answer(account, new JObject { ["items"] = data["bank"] });
+                JToken offer = data["bank"].FirstOrDefault(o => (string)o["product_id"] == (string)input["product_id"]);
+                if (offer == null || string.IsNullOrEmpty((string)input["receipt"])) return Answer(account, null, "No such purchase.");
+                account.energyPremium += (int)offer["energy"];
+                return Answer(account);
+            }
+            if (method == "POST" && p[0] == "analytics" && p.Length == 4 && p[2] == "purchase")
+                return Answer(account);
             if (method == "GET" && route == "collections")
                 return Answer(account, new JObject { ["items"] = new JArray(chapters.Where(c => account.completed.Contains((int)c["id"])).Select(c => JToken.Parse(Assets(c["picture"].ToString())))) });
             if (method == "GET" && route == "rewards/1/calendar")

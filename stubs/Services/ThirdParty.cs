@@ -62,7 +62,15 @@ namespace ThirdParty.StoreWrappers
     public class StoreWrapper
     {
         public static readonly StoreWrapper SharedInstance = new StoreWrapper();
-        public bool IsPurchased(string productId) { return false; }
+        /// <summary>The store's answer to a purchase: whether it was paid. No payment can be made here.</summary>
+        public Func<string, bool> Pay = productId => false;
+
+        /// <summary>Buys the product; the callback gets whether it was paid, and the receipt when it was.</summary>
+        public void BuyProduct(string productId, Action<bool, string> onResult)
+        {
+            bool paid = Pay(productId);
+            onResult(paid, paid ? Guid.NewGuid().ToString("N") : null);
+        }
     }
 }
 

@@ -7,7 +7,9 @@
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.Api;
+using Assets.Scripts.DressUp;
 using Assets.Scripts.Helpers;
+using ThirdParty.StoreWrappers;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -345,10 +347,13 @@ namespace Assets.Scripts.Managers
     }
 }
 
+/// <summary>The bank: the server's offers, bought through the store; closing returns to where it was opened.</summary>
 public class InAppPurchaseScreen : MonoBehaviour
 {
     public static InAppPurchaseScreen instance;
     public bool openedFromGame;
+    public Transform offerParent;
+    readonly List<GameObject> spawnObjects = new List<GameObject>();
 
     void Awake()
     {
@@ -360,6 +365,80 @@ public class InAppPurchaseScreen : MonoBehaviour
     {
         openedFromGame = fromGame;
         gameObject.SetActive(true);
+        foreach (GameObject spawned in spawnObjects) Spawner.Destroy(spawned);
+        spawnObjects.Clear();
+        CSRequestHelper currentRequest = new CSRequestHelper { Uri = RestApi.getAPI_GetBankList(), Method = "GET", Headers = GameManager.instance.getGameData().buildAuthDict() };
+        ClientServerManager.SendServerCall<string>(currentRequest, (response) => {
+            BankListResponse.RootObject curResponse = JsonUtility.FromJson<BankListResponse.RootObject>(response);
+            if (GameManager.instance.Response_IsLoggedOut(curResponse)) return;
+            if (GameManager.instance.Response_HasErrors(curResponse)) {
+                GameManager.instance.Response_ShowErrors(string.Empty, curResponse, false);
+                return;
+            }
+            foreach (BankListResponse.Offer offer in curResponse.payload.items) {
+                GameObject spawned = Spawner.Spawn("Offer");
+                spawned.GetComponent<DisplayOffer>().DisplayOfferData(offer);
+                spawned.GetComponent<Button>().onClick.AddListener(() => BuyOffer(offer));
+                spawned.transform.SetParent(offerParent);
+                spawnObjects.Add(spawned);
+            }
+        });
+    }
+
+    /// <summary>Asks the store for the offer; only a paid purchase is posted to the server, which adds its energy.</summary>
+    void BuyOffer(BankListResponse.Offer offer)
+    {
+        StoreWrapper.SharedInstance.BuyProduct(offer.product_id, (paid, receipt) => {
+            if (!paid) {
+                PopupScreen.instance.DisplayPopupClickEvent(LocalizationManager.SharedInstance.GetValueForKey("ERROR", false),
+                    LocalizationManager.SharedInstance.GetValueForKey("PURCHASE_NOT_PAID", false), (button) => { });
+                return;
+            }
+            CSRequestHelper currentRequest = new CSRequestHelper
+            {
+                Uri = RestApi.getAPI_PostIAP(),
+                Method = "POST",
+                Headers = GameManager.instance.getGameData().buildAuthDict(),
+                Body = new BankListResponse.PurchaseInputParams { product_id = offer.product_id, receipt = receipt }
+            };
+            ClientServerManager.SendServerCall<string>(currentRequest, (response) => {
+                poco.BaseRootObject curResponse = JsonUtility.FromJson<poco.BaseRootObject>(response);
+                if (GameManager.instance.Response_IsLoggedOut(curResponse)) return;
+                if (GameManager.instance.Response_HasErrors(curResponse)) {
+                    GameManager.instance.Response_ShowErrors(string.Empty, curResponse, false);
+                    return;
+                }
+                GameManager.instance.getGameData().UpdateEnergyInfo(curResponse.session.avatar.energy_daily, curResponse.session.avatar.energy_premium);
+                CSRequestHelper report = new CSRequestHelper { Uri = RestApi.PostAPI_ReportIAP("completed"), Method = "POST", Headers = GameManager.instance.getGameData().buildAuthDict() };
+                ClientServerManager.SendServerCall<string>(report, (answer) => { }, true, false);
+            });
+        });
+    }
+
+    public void CloseClickEvent()
+    {
+        gameObject.SetActive(false);
+        if (!openedFromGame) {
+            ChapterScreen.instance.EnableDisableObject(true);
+            ChapterScreen.instance.Invoke("UpdateOpenChildObject", 0.15f);
+        }
+        else if (DressUpScreen.isOpenChildObject) DressUpScreen.isOpenChildObject = false;
+        else GamePlayScreen.instance.UpdateOpenChildObject();
+    }
+}
+
+/// <summary>One offer of the bank: its name, price and energy.</summary>
+public class DisplayOffer : MonoBehaviour
+{
+    public Text txtName;
+    public Text txtPrice;
+    public Text txtEnergy;
+
+    public void DisplayOfferData(BankListResponse.Offer offer)
+    {
+        txtName.text = offer.name;
+        txtPrice.text = offer.price;
+        txtEnergy.text = offer.energy.ToString();
     }
 }
 

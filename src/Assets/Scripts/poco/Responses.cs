@@ -401,6 +401,37 @@ namespace GetUserName
     }
 }
 
+namespace BankListResponse
+{
+    [Serializable]
+    public class RootObject : poco.BaseRootObject
+    {
+        public Payload payload;
+    }
+
+    [Serializable]
+    public class Payload
+    {
+        public List<Offer> items;
+    }
+
+    [Serializable]
+    public class Offer
+    {
+        public string product_id;
+        public string name;
+        public string price;
+        public int energy;
+    }
+
+    [Serializable]
+    public class PurchaseInputParams
+    {
+        public string product_id;
+        public string receipt;
+    }
+}
+
 namespace PictureListResponse
 {
     [Serializable]
