@@ -135,7 +135,7 @@ public class RecoverPasswordScreen : MonoBehaviour
         if (string.IsNullOrEmpty(inputEmailAddress.text))
         {
             PopupScreen.instance.DisplayPopupClickEvent(LocalizationManager.SharedInstance.GetValueForKey("ERROR", false),
-                LocalizationManager.SharedInstance.GetValueForKey("EMAIL_CANT_BE_EMPTY", false), this, true, true);
+                LocalizationManager.SharedInstance.GetValueForKey("EMAIL_CANT_BE_EMPTY", false), (button) => { });
             return;
         }
         CSRequestHelper currentRequest = new CSRequestHelper
@@ -233,7 +233,7 @@ public class SupportSubScreen : MonoBehaviour
             }
             inputMessage.text = string.Empty;
             CloseClickEvent();
-            PopupScreen.instance.DisplayPopupClickEvent(string.Empty, LocalizationManager.SharedInstance.GetValueForKey("MESSAGE_SENT", false), this);
+            PopupScreen.instance.DisplayPopupClickEvent(string.Empty, LocalizationManager.SharedInstance.GetValueForKey("MESSAGE_SENT", false), (button) => { });
         });
     }
 
