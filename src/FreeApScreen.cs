@@ -28,7 +28,7 @@ public class FreeApScreen : MonoBehaviour {
   /// OnLoadGameData both park the panel here so the open tween always slides up from the same
   /// place.
   /// </summary>
-  Vector2 hiddenPosition = new Vector2(0, -Screen.height);
+  Vector2 hiddenPosition;
   public AspectRatioFitter bgRatio;
   public Image bg;
   public Image imgCharcter;
@@ -100,6 +100,7 @@ public class FreeApScreen : MonoBehaviour {
   void Awake() {
     instance = this;
     rectTransform = GetComponent<RectTransform>();
+    hiddenPosition = new Vector2(0, -Screen.height);
     ActionEvents.OnLoadGameData += OnLoadGameData;
     EnableDisableObject(false);
     InitGrayScaleColors();

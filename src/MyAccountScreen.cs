@@ -36,7 +36,7 @@ public class MyAccountScreen : MonoBehaviour
     /// One screen height below the shown position; both close paths and OnLoadGameData park the
     /// panel here.
     /// </summary>
-    private Vector2 hiddenPosition = new Vector2(0, -Screen.height);
+    private Vector2 hiddenPosition;
 
     [SerializeField]
     private GameObject mergeAccountSection;
@@ -67,6 +67,7 @@ public class MyAccountScreen : MonoBehaviour
         instance = this;
 
         rectTransform = GetComponent<RectTransform>();
+        hiddenPosition = new Vector2(0, -Screen.height);
 
         ActionEvents.OnLoadGameData += OnLoadGameData;
 

@@ -28,9 +28,9 @@ public class SettingsScreen : MonoBehaviour {
     public CanvasGroup canvasGroup;
     /// <summary>
     /// Sits one screen height above the anchor, so the panel waits off-screen at the top. It is
-    /// read once, when the field is set, so later screen size changes do not move it.
+    /// read once, in Awake, so later screen size changes do not move it.
     /// </summary>
-    private Vector2 hiddenPosition = new Vector2(0, Screen.height);
+    private Vector2 hiddenPosition;
     #endregion
 
 
@@ -41,6 +41,7 @@ public class SettingsScreen : MonoBehaviour {
     /// </summary>
     private void Awake() {
 		instance = this;
+        hiddenPosition = new Vector2(0, Screen.height);
         ActionEvents.OnLogoutPlayer += OnLogoutPlayer;
 		ActionEvents.OnLoadGameData += OnLoadGameData;
 

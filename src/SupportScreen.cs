@@ -21,7 +21,7 @@ public class SupportScreen : MonoBehaviour {
     /// <summary>
     /// One screen height below the anchor, so the panel waits off-screen at the bottom.
     /// </summary>
-    private Vector2 hiddenPosition = new Vector2(0, - Screen.height);
+    private Vector2 hiddenPosition;
     /// <summary>
     /// Holds the server's FAQ items. spawnObjects holds the list entries made from them, so both
     /// can be cleared together.
@@ -39,6 +39,7 @@ public class SupportScreen : MonoBehaviour {
 	void Awake() {
 		instance = this;
         rectTransform = this.GetComponent<RectTransform>();
+        hiddenPosition = new Vector2(0, - Screen.height);
         ActionEvents.OnLoadGameData += OnLoadGameData;
 		ActionEvents.OnLogoutPlayer += OnLogoutPlayer;
 

@@ -95,7 +95,16 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width = 1080, height = 1920;
+        /// <summary>Set while a component is constructed: as in the engine, its constructor and field
+        /// initializers may not read the screen size.</summary>
+        internal static bool constructing;
+        public static int width { get { return Read(1080); } }
+        public static int height { get { return Read(1920); } }
+        static int Read(int size)
+        {
+            if (constructing) throw new InvalidOperationException("The screen size can't be read from a component constructor or field initializer: read it in Awake or Start.");
+            return size;
+        }
         public static ScreenOrientation orientation;
         public static bool autorotateToPortrait, autorotateToPortraitUpsideDown, autorotateToLandscapeLeft, autorotateToLandscapeRight;
     }
@@ -246,11 +255,17 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type t)
         {
-            var c = (Component)Activator.CreateInstance(t, true);
+            var c = Construct(t);
             c.gameObject = this;
             components.Add(c);
             if (c is MonoBehaviour b && activeInHierarchy) b.Activated();
             return c;
+        }
+        static Component Construct(Type t)
+        {
+            Screen.constructing = true;
+            try { return (Component)Activator.CreateInstance(t, true); }
+            finally { Screen.constructing = false; }
         }
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
         public Component GetComponent(Type t) { return components.FirstOrDefault(t.IsInstanceOfType); }
@@ -293,7 +308,7 @@ namespace UnityEngine
             if (parent != null) g.transform.SetParent(parent);
             foreach (var c in components.Where(c => !(c is Transform)))
             {
-                var copy = (Component)Activator.CreateInstance(c.GetType(), true);
+                var copy = Construct(c.GetType());
                 copy.gameObject = g;
                 g.components.Add(copy);
                 map[c] = copy;

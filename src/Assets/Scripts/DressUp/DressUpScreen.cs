@@ -52,7 +52,7 @@ namespace Assets.Scripts.DressUp
 		[SerializeField]
 		private Text headerText;
 
-		private Vector2 hiddenPosition = new Vector2(0, -Screen.height);
+		private Vector2 hiddenPosition;
 
 		private DressUpItemsAllShop.RootObject itemsAllShop;
 		private DressUpCategoriesAllShop.RootObject categoriesAll;
@@ -85,6 +85,7 @@ namespace Assets.Scripts.DressUp
 		{
 			instance = this;
 			rectTransform = GetComponent<RectTransform>();
+			hiddenPosition = new Vector2(0, -Screen.height);
 
 			EnableDisableObject(false);
 		}
