@@ -179,6 +179,8 @@ public class JobTests
         Image Model(string name) { return (Image)typeof(DressManager).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dress); }
         Assert.Equal(new[] { "dummySkin2", "spriteHair1", "spriteShirts2" }, new[] { "dummy", "modelHair", "modelTop" }.Select(f => Model(f).sprite.name));
         Assert.Equal(new[] { true, false }, dress.GetComponentsInChildren<Button>().Where(b => b.name == "Hair1" || b.name == "Shirt2").Select(b => b.interactable));
+        Game.Run("click Jacket 1");
+        Assert.Equal(new[] { "spriteHair1", "spriteJacket1" }, new[] { "modelHair", "modelTop" }.Select(f => Model(f).sprite.name));
     }
 
     [Fact]

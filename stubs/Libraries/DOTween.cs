@@ -45,6 +45,9 @@ namespace DG.Tweening
         public Tween SetDelay(float d) { delay = d; return this; }
         public Tween SetRelative(bool r = true) { relative = r; return this; }
         public Tween Play() { return this; }
+        /// <summary>The object the tween animates, which DOKill finds it by.</summary>
+        internal object target;
+        internal Tween Of(object t) { target = t; return this; }
     }
 
     public delegate void TweenCallback();
@@ -83,7 +86,6 @@ namespace DG.Tweening
             return t.Start();
         }
         public static int CompleteAll(bool withCallbacks = false) { var all = Tween.Running.ToArray(); foreach (var t in all) t.Complete(); return all.Length; }
-        public static void Clear(bool destroy = false) { Tween.Running.Clear(); }
 
         internal static Tween Float(Func<float> get, Action<float> set, float end, float duration)
         {
@@ -105,18 +107,25 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
-        public static Tween DOFade(this Graphic g, float end, float d) { return DOTween.Float(() => g.color.a, a => g.color = new Color(g.color.r, g.color.g, g.color.b, a), end, d); }
-        public static Tween DOFade(this CanvasGroup g, float end, float d) { return DOTween.Float(() => g.alpha, a => g.alpha = a, end, d); }
-        public static Tween DOColor(this Graphic g, Color end, float d) { return DOTween.Color(() => g.color, c => g.color = c, end, d); }
-        public static Tween DOLocalMoveX(this Transform t, float end, float d) { return DOTween.Float(() => t.localPosition.x, v => t.localPosition = new Vector3(v, t.localPosition.y, t.localPosition.z), end, d); }
-        public static Tween DOLocalMoveY(this Transform t, float end, float d) { return DOTween.Float(() => t.localPosition.y, v => t.localPosition = new Vector3(t.localPosition.x, v, t.localPosition.z), end, d); }
-        public static Tween DOAnchorPosX(this RectTransform t, float end, float d) { return DOTween.Float(() => t.anchoredPosition.x, v => t.anchoredPosition = new Vector2(v, t.anchoredPosition.y), end, d); }
-        public static Tween DOAnchorPosY(this RectTransform t, float end, float d) { return DOTween.Float(() => t.anchoredPosition.y, v => t.anchoredPosition = new Vector2(t.anchoredPosition.x, v), end, d); }
+        public static Tween DOFade(this Graphic g, float end, float d) { return DOTween.Float(() => g.color.a, a => g.color = new Color(g.color.r, g.color.g, g.color.b, a), end, d).Of(g); }
+        public static Tween DOFade(this CanvasGroup g, float end, float d) { return DOTween.Float(() => g.alpha, a => g.alpha = a, end, d).Of(g); }
+        public static Tween DOColor(this Graphic g, Color end, float d) { return DOTween.Color(() => g.color, c => g.color = c, end, d).Of(g); }
+        public static Tween DOLocalMoveX(this Transform t, float end, float d) { return DOTween.Float(() => t.localPosition.x, v => t.localPosition = new Vector3(v, t.localPosition.y, t.localPosition.z), end, d).Of(t); }
+        public static Tween DOLocalMoveY(this Transform t, float end, float d) { return DOTween.Float(() => t.localPosition.y, v => t.localPosition = new Vector3(t.localPosition.x, v, t.localPosition.z), end, d).Of(t); }
+        public static Tween DOAnchorPosX(this RectTransform t, float end, float d) { return DOTween.Float(() => t.anchoredPosition.x, v => t.anchoredPosition = new Vector2(v, t.anchoredPosition.y), end, d).Of(t); }
+        public static Tween DOAnchorPosY(this RectTransform t, float end, float d) { return DOTween.Float(() => t.anchoredPosition.y, v => t.anchoredPosition = new Vector2(t.anchoredPosition.x, v), end, d).Of(t); }
         public static Tween DOScale(this Transform t, Vector3 end, float d)
         {
-            return DOTween.To(() => t.localScale, v => t.localScale = new Vector3(v.x, v.y, t.localScale.z + (end.z - t.localScale.z)), end, d);
+            return DOTween.To(() => t.localScale, v => t.localScale = new Vector3(v.x, v.y, t.localScale.z + (end.z - t.localScale.z)), end, d).Of(t);
         }
         public static Tween DOScale(this Transform t, float end, float d) { return t.DOScale(new Vector3(end, end, end), d); }
+        /// <summary>Kills the running tweens of this target; the others run on.</summary>
+        public static int DOKill(this Component target, bool complete = false)
+        {
+            var tweens = Tween.Running.FindAll(t => t.target == target);
+            foreach (var t in tweens) t.Kill(complete);
+            return tweens.Count;
+        }
     }
 
     public static class DOTweenModuleUI

@@ -91,7 +91,7 @@ namespace Assets.Scripts.DressUp
             }
             else if (buttonName.StartsWith("Jacket"))
             {
-                modelHair.sprite = spriteJacket[(Random.Range(0, spriteJacket.Length))];
+                modelTop.sprite = spriteJacket[num];
             }
         }
     }

@@ -1064,7 +1064,7 @@ namespace Assets.Scripts.DressUp
 
 		public void ButtonZoomReleased()
 		{
-			DOTween.Clear();
+			avatarRectTransform.DOKill();
 		}
 
 		public void OnButtonNextCategory()
@@ -1124,7 +1124,7 @@ namespace Assets.Scripts.DressUp
         {
 #if UNITY_ANDROID || UNITY_STANDALONE
 			// handle android botton keys
-			if (Input.GetKeyDown(KeyCode.Escape) == true && isOpenChildObject == false)
+			if (Input.GetKeyDown(KeyCode.Escape) == true && isOpenChildObject == false && !IsInvoking("WaitAndDisable"))
 				BackEvent();
 #endif
 		}
