@@ -2,10 +2,11 @@
  * Drives the free-energy panel, which shows three server-fed countdowns (daily reward, random
  * chest, calendar chest) and lets the player open each one once its timer reaches zero. Awake
  * hides the panel and waits for the game-data event; OnLoadGameData sets the art and starts the
- * chest-image download, and LoadChestRewards asks the server for the random-chest and calendar
- * timers. Update counts the loaded timers down each frame, and the click handlers route through
- * rewarded-video events or straight into the open requests. A successful open refreshes the
- * affected data and plays a chained coroutine animation that ends by re-enabling native-ad clicks.
+ * chest-image download, and LoadChestRewards asks the server for the daily-reward, random-chest
+ * and calendar timers. Update counts the loaded timers down each frame, and the click handlers
+ * route through rewarded-video events or straight into the open requests. A successful open
+ * refreshes the affected data and plays a chained coroutine animation that ends by re-enabling
+ * native-ad clicks.
  * Loaded flags, timers and the native ad object are shared across all of these paths.
  */
 using System;
@@ -104,6 +105,10 @@ public class FreeApScreen : MonoBehaviour {
     ActionEvents.OnLoadGameData += OnLoadGameData;
     EnableDisableObject(false);
     InitGrayScaleColors();
+  }
+
+  void OnDestroy() {
+    ActionEvents.OnLoadGameData -= OnLoadGameData;
   }
 
   /// <summary>
@@ -230,10 +235,11 @@ public class FreeApScreen : MonoBehaviour {
   }
 
   /// <summary>
-  /// Entry point for the random-chest and calendar requests; the calendar request does nothing if
-  /// that data is already loaded.
+  /// Entry point for the daily-reward, random-chest and calendar requests; the calendar request
+  /// does nothing if that data is already loaded.
   /// </summary>
   public void LoadChestRewards() {
+    LoadDailyReward();
     LoadRandomChest();
     LoadCalendarChest();
   }
@@ -483,16 +489,17 @@ public class FreeApScreen : MonoBehaviour {
         LocalizationManager.SharedInstance.GetValueForKey("WATCH_VIDEO", false),
         bodyText,
         button => {
-          // Button 1 subscribes to the rewarded-video events and shows the video, while button 0
-          // claims at once with no video. Both use the daily reward handlers, so both paths end in
-          // _connectRewards.
+          // Button 1 subscribes to the rewarded-video events and shows the video (with no video to
+          // show, the close handler unsubscribes again), while button 0 claims at once with no
+          // video. Both use the daily reward handlers, so both paths end in _connectRewards.
           switch (button) {
             case 1:
               MediationManager.SharedInstance.OnRewardedVideoWatchedCompletely +=
                 OnRewardedVideoForDailyRewardCompleted;
               MediationManager.SharedInstance.OnRewardedVideoClosed += HandleOnRewardedVideoClosedDailyReward;
-              MediationManager.SharedInstance.ShowRewardedVideo(
-                GameManager.instance.getGameData().GetUserId().ToString(), "open_calendar_reward_chest");
+              if (!MediationManager.SharedInstance.ShowRewardedVideo(
+                GameManager.instance.getGameData().GetUserId().ToString(), "open_calendar_reward_chest"))
+                HandleOnRewardedVideoClosedDailyReward();
               AnalyticsManager.SharedInstance.TrackContentEvent("open_calendar_reward_chest",
                 "[\"rewardVideo\":true]");
               break;
@@ -565,8 +572,9 @@ public class FreeApScreen : MonoBehaviour {
               MediationManager.SharedInstance.OnRewardedVideoWatchedCompletely +=
                 OnRewardedVideoForDailyRewardCompleted;
               MediationManager.SharedInstance.OnRewardedVideoClosed += HandleOnRewardedVideoClosedDailyReward;
-              MediationManager.SharedInstance.ShowRewardedVideo(
-                GameManager.instance.getGameData().GetUserId().ToString(), "open_daily_reward_chest");
+              if (!MediationManager.SharedInstance.ShowRewardedVideo(
+                GameManager.instance.getGameData().GetUserId().ToString(), "open_daily_reward_chest"))
+                HandleOnRewardedVideoClosedDailyReward();
               AnalyticsManager.SharedInstance.TrackContentEvent("open_daily_reward_chest",
                 "[\"rewardVideo\":true]");
               break;
@@ -796,15 +804,16 @@ public class FreeApScreen : MonoBehaviour {
   [SerializeField] Image chestClosed;
 
   /// <summary>
-  /// A null item list marks an energy claim, which reloads the calendar, while a list marks a
-  /// random chest, which reloads the random chest timer. The reloads start before the animation
-  /// plays, so the refreshed timers can arrive while it runs.
+  /// A null item list marks an energy claim, which reloads the daily reward and the calendar, while
+  /// a list marks a random chest, which reloads the random chest timer. The reloads start before
+  /// the animation plays, so the refreshed timers can arrive while it runs.
   /// </summary>
   IEnumerator ShowPreRewardAnimation(List<RandomChestResponse.Open.Item> itemList, int points = 0) {
     chestParticle.SetActive(true);
 
     if (itemList == null) {
       isCalendarChestLoaded = false;
+      LoadDailyReward();
       LoadCalendarChest();
     }
     else {

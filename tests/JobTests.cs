@@ -4,7 +4,9 @@ using System.Reflection;
 using Assets.Scripts.Api;
 using Assets.Scripts.DressUp;
 using Assets.Scripts.Helpers;
+using ThirdParty.Mediation;
 using UnityEngine.UI;
+using Utility;
 using Xunit;
 
 [Collection("game")]
@@ -187,7 +189,16 @@ public class JobTests
     public void FreeEnergyFromTheCalendarOnceADayWithAVideoAndFromTheChest()
     {
         Game.NewGuest();
-        Assert.Contains("txtCalendarRewardBonus=1", Game.Run("ChapterScreen.MenuButtonClickEvent", "MenuScreen.FreeApClickEvent", "frames 30"));
+        string shown = Game.Run("ChapterScreen.MenuButtonClickEvent", "MenuScreen.FreeApClickEvent", "frames 30");
+        Assert.Contains("dailyRewardTimerText=Open", shown);
+        Assert.Contains("txtCalendarRewardBonus=1", shown);
+        var ad = Scene.Get<FreeApScreen>().GetComponentInChildren<NativeAdView>();
+        MediationManager.SharedInstance.HasVideo = false;
+        Game.Run("FreeApScreen.ClaimCalendarChestClickEvent", "PopupScreen.OkClickEvent");
+        Assert.True(ad.clicksEnabled);
+        Game.Run("FreeApScreen.OpenDailyEarningClickEvent", "PopupScreen.OkClickEvent");
+        Assert.True(ad.clicksEnabled);
+        MediationManager.SharedInstance.HasVideo = true;
         Assert.Contains("txtBody=Watch a video for 2 more energy?", Game.Run("FreeApScreen.ClaimCalendarChestClickEvent"));
         Game.Run("PopupScreen.OkClickEvent", "frames 80");
         Assert.Equal(2 + 1 + 1 + 2, Data.EnergyDaily + Data.EnergyPremium);

@@ -318,6 +318,8 @@ namespace GameServerStandIn
                 return Answer(account, new JObject { ["items"] = new JArray(chapters.Where(c => account.completed.Contains((int)c["id"])).Select(c => JToken.Parse(Assets(c["picture"].ToString())))) });
             if (method == "GET" && route == "rewards/1/calendar")
                 return Answer(account, Calendar(account));
+            if (method == "GET" && route == "rewards/current/daily")
+                return Answer(account, new JObject { ["timer"] = Calendar(account)["timer"] });
             if (method == "GET" && p[0] == "avatars" && p.Length == 3 && p[2] == "connectRewards")
             {
                 JObject calendar = Calendar(account);

@@ -1,5 +1,5 @@
-// Plain stand-ins for the outside services the game calls: ad mediation (a rewarded video is
-// always watched to its end), native ads, analytics (events are logged), Facebook sign-in (gives
+// Plain stand-ins for the outside services the game calls: ad mediation (a rewarded video, when
+// the network has one, is watched to its end), native ads, analytics (events are logged), Facebook sign-in (gives
 // the profile set in FBManager.Profile), the platform's social sign-in (no user) and the store
 // (every purchase answers unpaid).
 using System;
@@ -13,9 +13,12 @@ namespace ThirdParty.Mediation
         public event Action OnAdClosed;
         public event Action OnRewardedVideoWatchedCompletely;
         public event Action OnRewardedVideoClosed;
+        /// <summary>Whether the ad network has a rewarded video to show; without one nothing is shown.</summary>
+        public bool HasVideo = true;
 
         public bool ShowRewardedVideo(string userId, string placement)
         {
+            if (!HasVideo) return false;
             Debug.Log("Rewarded video: " + placement);
             OnRewardedVideoWatchedCompletely?.Invoke();
             OnRewardedVideoClosed?.Invoke();
