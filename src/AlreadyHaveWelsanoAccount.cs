@@ -168,8 +168,9 @@ public class AlreadyHaveWelsanoAccount : MonoBehaviour
 	public void LoginWithFacebookClickEvent()
 	{
 		AudioManager.SharedInstance.PlayButtonClickedSound();
-		// The handler is subscribed before login starts so the profile callback is caught;
-		// LoginUserWithFB removes it again when it fires.
+		// The handler is subscribed before login starts so the profile callback is caught, once:
+		// one left by an earlier press is removed first. LoginUserWithFB removes it when it fires.
+		ThirdParty.Facebook.FBManager.SharedInstance.OnFacebookProfileLoaded -= LoginUserWithFB;
 		ThirdParty.Facebook.FBManager.SharedInstance.OnFacebookProfileLoaded += LoginUserWithFB;
 		ThirdParty.Facebook.FBManager.SharedInstance.LoginWithReadPerm ();
 	}

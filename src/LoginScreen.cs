@@ -186,8 +186,11 @@ public class LoginScreen : MonoBehaviour
     {
         AudioManager.SharedInstance.PlayButtonClickedSound(null);
 
-        // Both handlers are attached before login starts, and each handler detaches both, so
-        // whichever outcome arrives first ends this subscription.
+        // Both handlers are attached before login starts (once: those of an earlier press still
+        // waiting are detached first), and each handler detaches both, so whichever outcome
+        // arrives first ends this subscription.
+        FBManager.SharedInstance.OnFacebookProfileLoaded -= LoginUserWithFB;
+        FBManager.SharedInstance.OnFacebookProfileError -= HandleOnFacebookProfileError;
         FBManager.SharedInstance.OnFacebookProfileLoaded += LoginUserWithFB;
         FBManager.SharedInstance.OnFacebookProfileError += HandleOnFacebookProfileError;
         FBManager.SharedInstance.LoginWithReadPerm();

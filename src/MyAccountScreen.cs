@@ -77,6 +77,13 @@ public class MyAccountScreen : MonoBehaviour
         EnableDisableObject(false);
     }
 
+    private void OnDestroy()
+    {
+        ActionEvents.OnLoadGameData -= OnLoadGameData;
+        ActionEvents.OnLogoutPlayer -= OnLogoutPlayer;
+        LanguageScreen.OnLanguageSelected -= HandleOnLanguageChange;
+    }
+
     private void OnEnable()
     {
         // The guest flag is applied first, but the user id check below replaces it. Id 0 shows the

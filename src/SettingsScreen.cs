@@ -64,7 +64,7 @@ public class SettingsScreen : MonoBehaviour {
             OpenSettingsScreen();
         }
         else {
-            rectTransform.DOAnchorPosY(0, 0.3f).SetEase(Ease.InQuad);
+            rectTransform.DOAnchorPosY(hiddenPosition.y, 0.3f).SetEase(Ease.InQuad);
             Invoke("WaitAndDisable", 0.45f);
         }
     }
@@ -163,10 +163,12 @@ public class SettingsScreen : MonoBehaviour {
 
     #region Open / Close / LoadUserName Screen Methods
     /// <summary>
-    /// Activates first, because a tween on an inactive object would not be seen. The account name
-    /// is refreshed on every opening.
+    /// Activates first, because a tween on an inactive object would not be seen; the WaitAndDisable
+    /// of a close still under way is cancelled, so it does not hide the panel again. The account
+    /// name is refreshed on every opening.
     /// </summary>
     public void OpenSettingsScreen() {
+        CancelInvoke("WaitAndDisable");
         EnableDisableObject(true);
         rectTransform.DOAnchorPosY(0, 0.3f).SetEase(Ease.InQuad);
 

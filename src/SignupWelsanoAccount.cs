@@ -157,12 +157,13 @@ public class SignupWelsanoAccount : MonoBehaviour {
 
     /// <summary>
     /// Subscribes before starting the login, so the profile callback is in place when it fires.
-    /// LoginUserWithFB removes the subscription on its first call, which keeps repeated button
-    /// presses from leaving extra handlers after a completed login.
+    /// A subscription left by an earlier press (still waiting, or whose login was cancelled) is
+    /// removed first, and LoginUserWithFB removes this one when it runs, so a login registers once.
     /// </summary>
     public void SignUpWithFacebookClickEvent() {
         AudioManager.SharedInstance.PlayButtonClickedSound();
 
+        ThirdParty.Facebook.FBManager.SharedInstance.OnFacebookProfileLoaded -= LoginUserWithFB;
         ThirdParty.Facebook.FBManager.SharedInstance.OnFacebookProfileLoaded += LoginUserWithFB;
         ThirdParty.Facebook.FBManager.SharedInstance.LoginWithReadPerm();
     }

@@ -1,4 +1,7 @@
 // The rules, branches and error paths that the jobs rest on.
+using System;
+using System.Reflection;
+using ThirdParty.Facebook;
 using Xunit;
 
 [Collection("game")]
@@ -34,6 +37,20 @@ public class RuleTests
         Game.NewGuest();
         Game.Run("ChapterScreen.SettingsButtonClickEvent", "SettingsScreen.MyAccountClickEvent", "frames 10", "MyAccountScreen.AlreadyWelsanoAccountClickEvent");
         Assert.Contains("[ChapterScreen]", Game.Run("AlreadyHaveWelsanoAccount.LoginWithFacebookClickEvent", "frames 20"));
+    }
+
+    [Fact]
+    public void FacebookSignUpPressedAgainAfterACancelledSignInRegistersOnce()
+    {
+        Game.NewGuest();
+        string[] profile = FBManager.Profile;
+        FBManager.Profile = null;
+        Game.Run("SignupWelsanoAccount.OpenSignUpWelsanoAccount", "SignupWelsanoAccount.SignUpWithFacebookClickEvent", "SignupWelsanoAccount.SignUpWithFacebookClickEvent");
+        FBManager.Profile = profile;
+        var waiting = (Delegate)typeof(FBManager).GetField("OnFacebookProfileLoaded", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(FBManager.SharedInstance);
+        Assert.Single(waiting.GetInvocationList());
+        Game.Run("SignupWelsanoAccount.SignUpWithFacebookClickEvent", "frames 20");
+        Assert.False(GameManager.instance.getGameData().IsGuestUser);
     }
 
     [Fact]
