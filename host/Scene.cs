@@ -71,6 +71,9 @@ public static class Scene
         var play = Get<GamePlayScreen>();
         foreach (var typer in new[] { play.textNPCMiddleTextTyper, play.textNarrativeTextTyper, play.mePanelTextTyper, play.mePanelThoughtsTextTyper })
             typer.PrintCompleted.AddListener(play.OnTypeTextCompleted);
+        var end = Get<EndOfChapter>(); // the answer images stand apart, as the scene lays them out
+        end.likeResultYes.transform.localPosition = new Vector3(150, 0, 0);
+        end.likeResultNo.transform.localPosition = new Vector3(-150, 0, 0);
         var dress = Get<DressManager>();
         foreach (var part in new[] { "Hair", "Shorts", "Shirt", "Jacket" }) // the preview's clothing buttons, found by their names
             for (int i = 0; i < 3; i++)

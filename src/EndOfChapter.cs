@@ -59,9 +59,17 @@ public class EndOfChapter : MonoBehaviour
     /// </summary>
     public int nextChapterValue = -1;
 
+    /// <summary>
+    /// Layout places of the answer images, where each showing puts them back after a rating moved
+    /// one of them.
+    /// </summary>
+    private Vector3 likeResultYesPosition, likeResultNoPosition;
+
     private void Awake()
     {
         instance = this;
+        likeResultYesPosition = likeResultYes.transform.localPosition;
+        likeResultNoPosition = likeResultNo.transform.localPosition;
         EnableDisable(false);
     }
 
@@ -69,14 +77,16 @@ public class EndOfChapter : MonoBehaviour
     {
         this.gameObject.SetActive(v);
 
-        // Each time the panel is shown, it resets to unrated and both answer images return to full
-        // white.
+        // Each time the panel is shown, it resets to unrated and both answer images return to
+        // their layout places in full white.
         if (v == true)
         {
             SetState(EOC_STATE_BEFORE_RANK);
             score = -1;
 
             likeResultNo.color = Color.white;
+            likeResultYes.transform.localPosition = likeResultYesPosition;
+            likeResultNo.transform.localPosition = likeResultNoPosition;
             likeResultYes.color = Color.white;
 
             imgDlgBackground.sprite = AssetCache.instance.LoadSprite("game_ui_back");

@@ -48,6 +48,7 @@ public class GameManager : MonoBehaviour
 			instance = this;
 		} else if(instance != this) {
 			Destroy (gameObject);
+			return;
 		}
 		DontDestroyOnLoad (gameObject);
 
@@ -350,7 +351,11 @@ public class GameManager : MonoBehaviour
             {
                 AndroidJavaObject currentActivity = actUnity.GetStatic<AndroidJavaObject>("currentActivity");
                 AndroidJavaClass cls = new AndroidJavaClass("android.provider.Settings$System");
-                int accelerometerOnStatus = cls.CallStatic<int>("getInt", currentActivity.Call<AndroidJavaObject>("getContentResolver"), "accelerometer_rotation");
+                AndroidJavaObject contentResolver = currentActivity.Call<AndroidJavaObject>("getContentResolver");
+                int accelerometerOnStatus = cls.CallStatic<int>("getInt", contentResolver, "accelerometer_rotation");
+                contentResolver.Dispose();
+                cls.Dispose();
+                currentActivity.Dispose();
                 return accelerometerOnStatus == 1;
             }
             catch(System.Exception)

@@ -155,6 +155,7 @@ public class JobTests
         Assert.Contains("txtMessages=Anna: Meet me tonight.", Game.Run("GamePlayScreen.OnPointerClick", "frames 30"));
         Game.Run("GamePlayScreen.OnPointerClick", "frames 30", "GamePlayScreen.OnAnswerButton 1", "frames 30");
         Assert.Contains("mePanelThoughtsTextTyper=What now?", Game.Run("GamePlayScreen.OnPointerClick", "frames 30"));
+        Assert.Equal(150, Scene.Get<EndOfChapter>().likeResultYes.transform.localPosition.x);
         Assert.Contains("textThanks=Thank you!", Game.Run("EndOfChapter.BtnDislikeClicked", "frames 10"));
     }
 
@@ -270,5 +271,9 @@ public class JobTests
         Game.Run("MyAccountScreen.LoadUserName", "frames 10");
         Assert.True(Data.IsUserLoggedIn());
         Assert.Equal(2, Data.EnergyDaily + Data.EnergyPremium);
+        GameData data = Data;
+        new UnityEngine.GameObject("GameManager").AddComponent<GameManager>();
+        Assert.Contains("[ChapterScreen]", Game.Run("frames 10"));
+        Assert.Same(data, Data);
     }
 }
