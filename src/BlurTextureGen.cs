@@ -79,9 +79,11 @@ public class BlurTextureGen : MonoBehaviour
         Texture2D bluredTexture = new Texture2D(rtTemp.width,rtTemp.height,TextureFormat.ARGB32,true);
         bluredTexture.ReadPixels(new Rect(0, 0, rtTemp.width, rtTemp.height),0,0,false);
         bluredTexture.Apply();
+        RenderTexture.active = null;
 
         RenderTexture.ReleaseTemporary (rtTemp);
 
+        Destroy(rt);
         Destroy(m_Material);
 
         return bluredTexture;

@@ -190,7 +190,7 @@ public class ChapterTitleScreen : MonoBehaviour
     private void ReadChapterStart()
     {
         // The loading panel stays up until ParseResponse rejects the response, ReadAssets fails,
-        // or OnImagesLoaded finishes.
+        // handling a reply throws, or OnImagesLoaded finishes.
         LoadingPanel.instance.EnableDisableObject(true);
 
         ChapterDataResponse.InputParamsAnswer body = new ChapterDataResponse.InputParamsAnswer();
@@ -235,6 +235,7 @@ public class ChapterTitleScreen : MonoBehaviour
                 // Any exception, such as a JSON parse failure, is reported together with the
                 // request and the raw response.
                 ErrorReporting.Send(currentRequest, response, e.ToString());
+                LoadingPanel.instance.EnableDisableObject(false);
             }
         }, true);
     }
@@ -367,6 +368,7 @@ public class ChapterTitleScreen : MonoBehaviour
             catch (Exception e)
             {
                 ErrorReporting.Send(currentRequest, response, e.ToString());
+                LoadingPanel.instance.EnableDisableObject(false);
             }
         }, true);
     }

@@ -41,6 +41,11 @@ class GamePlayPhoneCall : MonoBehaviour
 
     bool hidden = true;
 
+    /// <summary>
+    /// The running show animation, which a hide stops so that both do not move the same transforms.
+    /// </summary>
+    Sequence showSequence;
+
     public void CustomInit()
     {
         if (!wasBaseInit)
@@ -73,7 +78,9 @@ class GamePlayPhoneCall : MonoBehaviour
         {
             hidden = false;
 
-            Sequence seq = DOTween.Sequence();
+            // The panel rises at its layout x and z.
+            transform.localPosition = new Vector3(baseLoc.x, transform.localPosition.y, baseLoc.z);
+            Sequence seq = showSequence = DOTween.Sequence();
 
             // Timeline: the panel rises for 1.0 s, scales up from 0.7 s to 1.2 s, the answer icon
             // slides to x 1000 from 1.2 s to 1.7 s, and the hang-up icon slides to x 0 from 1.4 s
@@ -93,6 +100,7 @@ class GamePlayPhoneCall : MonoBehaviour
         if (!hidden)
         {
             hidden = true;
+            showSequence.Kill();
 
             Sequence seq = DOTween.Sequence();
 

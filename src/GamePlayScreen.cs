@@ -884,7 +884,8 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
         };
 
         // The reply is read as a raw string and parsed here. Any exception while parsing or
-        // rendering is reported together with the raw reply.
+        // rendering is reported together with the raw reply; as after an error reply, the loading
+        // panel goes and nextEnabled is restored, so a tap resends the answer.
         ClientServerManager.SendServerCall<String>(currentRequest, (String response) =>
         {
             try
@@ -904,6 +905,8 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
             catch(Exception e)
             {
                 ErrorReporting.Send(currentRequest, response, e.ToString());
+                LoadingPanel.instance.EnableDisableObject(false);
+                this.nextEnabled = true;
             }
         }, true);
     }
@@ -1662,13 +1665,13 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
         if (el.texts.a9 != null && el.texts.a9.text != null)
         {
            
-            this.currState.answerTexts.Add(el.texts.a1.text);
-            this.currState.answerTextsValue.Add(el.texts.a1.value);
+            this.currState.answerTexts.Add(el.texts.a9.text);
+            this.currState.answerTextsValue.Add(el.texts.a9.value);
         }
         if (el.texts.a10 != null && el.texts.a10.text != null)
         {
-            this.currState.answerTexts.Add(el.texts.a1.text);
-            this.currState.answerTextsValue.Add(el.texts.a1.value);
+            this.currState.answerTexts.Add(el.texts.a10.text);
+            this.currState.answerTextsValue.Add(el.texts.a10.value);
         }
     }
 
