@@ -62,6 +62,13 @@ public class AlreadyHaveWelsanoAccount : MonoBehaviour
 		this.gameObject.SetActive (value);
 	}
 
+	// A Facebook login cancelled while the panel was open leaves its handler waiting; closing the
+	// panel removes it, so a later login from another screen does not also sign in here.
+	private void OnDisable()
+	{
+		ThirdParty.Facebook.FBManager.SharedInstance.OnFacebookProfileLoaded -= LoginUserWithFB;
+	}
+
 	#region Events
 	void OnLoadGameData ()	
 	{

@@ -56,6 +56,15 @@ public class SignupWelsanoAccount : MonoBehaviour {
 	}
 
 
+	/// <summary>
+	/// A Facebook login cancelled while the panel was open leaves its handler waiting; closing the
+	/// panel removes it, so a later login from another screen does not also register here.
+	/// </summary>
+	private void OnDisable() {
+		ThirdParty.Facebook.FBManager.SharedInstance.OnFacebookProfileLoaded -= LoginUserWithFB;
+	}
+
+
 	void OnLoadGameData() {
 		bg.sprite = AssetCache.instance.LoadSprite("game_ui_back");
 		imgLogo.sprite = AssetCache.instance.LoadSprite("game_ui_logo");

@@ -40,16 +40,18 @@ public class RuleTests
     }
 
     [Fact]
-    public void FacebookSignUpPressedAgainAfterACancelledSignInRegistersOnce()
+    public void ACancelledFacebookSignUpLeavesOneWaitingHandlerAndNoneAfterTheClose()
     {
         Game.NewGuest();
         string[] profile = FBManager.Profile;
         FBManager.Profile = null;
         Game.Run("SignupWelsanoAccount.OpenSignUpWelsanoAccount", "SignupWelsanoAccount.SignUpWithFacebookClickEvent", "SignupWelsanoAccount.SignUpWithFacebookClickEvent");
         FBManager.Profile = profile;
-        var waiting = (Delegate)typeof(FBManager).GetField("OnFacebookProfileLoaded", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(FBManager.SharedInstance);
-        Assert.Single(waiting.GetInvocationList());
-        Game.Run("SignupWelsanoAccount.SignUpWithFacebookClickEvent", "frames 20");
+        FieldInfo loaded = typeof(FBManager).GetField("OnFacebookProfileLoaded", BindingFlags.Instance | BindingFlags.NonPublic);
+        Assert.Single(((Delegate)loaded.GetValue(FBManager.SharedInstance)).GetInvocationList());
+        Game.Run("SignupWelsanoAccount.CloseClickEvent", "frames 10");
+        Assert.Null(loaded.GetValue(FBManager.SharedInstance));
+        Game.Run("SignupWelsanoAccount.OpenSignUpWelsanoAccount", "SignupWelsanoAccount.SignUpWithFacebookClickEvent", "frames 20");
         Assert.False(GameManager.instance.getGameData().IsGuestUser);
     }
 
