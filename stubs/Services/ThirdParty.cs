@@ -1,7 +1,7 @@
 // Plain stand-ins for the outside services the game calls: ad mediation (a rewarded video, when
-// the network has one, is watched to its end), native ads, analytics (events are logged), Facebook sign-in (gives
-// the profile set in FBManager.Profile), the platform's social sign-in (no user) and the store
-// (every purchase answers unpaid).
+// the network has one, is watched to its end), native ads, analytics (events are logged),
+// Facebook sign-in (gives the profile set in FBManager.Profile), the platform's social sign-in
+// (no user) and the store (every purchase answers unpaid).
 using System;
 using UnityEngine;
 
