@@ -259,7 +259,7 @@ public class AlreadyHaveWelsanoAccount : MonoBehaviour
 
 					// Unlike the e-mail path, this path shows no success popup and does not open
 					// the account screen.
-					GameManager.instance.SwitchTo(3);
+					GameManager.instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS);
 					ChapterScreen.instance.CustomInit();
 					EnableDisableObject (false);
 				}

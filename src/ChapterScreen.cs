@@ -278,7 +278,7 @@ public class ChapterScreen : MonoBehaviour
 
 	private void StartChapter()
 	{
-		GameManager.instance.SwitchTo(10, currentChapterId, currentChapterData.slug, currentChapterData.title);
+		GameManager.instance.SwitchTo(GameManager.GAMESTATE_CHAPTER_TITLE, currentChapterId, currentChapterData.slug, currentChapterData.title);
 		AudioManager.SharedInstance.PlayGamePlayMusic (true, 0);
 	}
 		

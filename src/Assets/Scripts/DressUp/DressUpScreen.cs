@@ -309,7 +309,7 @@ namespace Assets.Scripts.DressUp
                 CleanDuplicates();
 
                 LoadingPanel.instance.EnableDisableObject(false);
-                GameManager.instance.SwitchTo(3);
+                GameManager.instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS);
 
 			}, true, false);
 		}
@@ -971,7 +971,7 @@ namespace Assets.Scripts.DressUp
 				else {
 					DressUpPopupScreen.instance.DisplayPopupClickEvent(null, LocalizationManager.SharedInstance.GetValueForKey("PRICE_LABEL") + item.price.ToString(), (int btnResult) =>
 					{
-						if (btnResult == 1)
+						if (btnResult == DressUpPopupScreen.DIALOG_OK)
 							BuyItem(item.id, !IsClothById(item.id));
 					}, sprite, null, LocalizationManager.SharedInstance.GetValueForKey("YES"), LocalizationManager.SharedInstance.GetValueForKey("CANCEL"));
 				}
