@@ -120,7 +120,7 @@ public class MyAccountScreen : MonoBehaviour
 
         // The flag sprite is looked up under Resources/Flags by the default language code, and the
         // label shows that code's display name.
-        flag.sprite = Resources.Load<Sprite>("Flags/" + LangaugeList.defaultLang) as Sprite;
+        flag.sprite = Resources.Load<Sprite>("Flags/" + LangaugeList.defaultLang);
         Language.text = Utils.GetLanguageName(LangaugeList.defaultLang);
 
         rectTransform.anchoredPosition = hiddenPosition;

@@ -57,7 +57,7 @@ namespace Assets.Scripts.DressUp
         public void DressUp(int num)
         {
             SetSprite(num);
-            GameObject goButton = EventSystem.current.currentSelectedGameObject as GameObject;
+            GameObject goButton = EventSystem.current.currentSelectedGameObject;
             Button button = goButton.GetComponent<Button>();
             button.interactable = false;
             buttonList.Add(button);

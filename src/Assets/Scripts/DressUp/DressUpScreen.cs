@@ -530,13 +530,13 @@ namespace Assets.Scripts.DressUp
 						forceLocalFileName = "icon_body_dressup_" + item.name
 					});
 			}
-			foreach (DressUpCategoriesAllShop.Cloth item2 in categoriesAll.payload.clothes) {
+			foreach (DressUpCategoriesAllShop.Cloth item in categoriesAll.payload.clothes) {
 
-				if (!cache.ContainsKey(item2.icon))
-					cache.Add(item2.icon, new Asset {
-						srcUrl = item2.icon,
+				if (!cache.ContainsKey(item.icon))
+					cache.Add(item.icon, new Asset {
+						srcUrl = item.icon,
 						isExpirable = false,
-						forceLocalFileName = "icon_cloth_dressup_" + item2.name
+						forceLocalFileName = "icon_cloth_dressup_" + item.name
 					});
 			}
 			AssetCache.instance.EnqueueResAndWait(cache, OnCatImagesLoaded);
@@ -763,7 +763,7 @@ namespace Assets.Scripts.DressUp
 
 			AudioManager.SharedInstance.PlayButtonClickedSound();
 			current_category_index = index;
-			current_category_id = (int)categoriesAll.payload.bodies[index].id;
+			current_category_id = categoriesAll.payload.bodies[index].id;
 			current_category_type = CAT_TYPE_BODY;
 
 			headerText.text = LocalizationManager.SharedInstance.GetValueForKey(categoriesAll.payload.bodies[index].name);
@@ -772,7 +772,7 @@ namespace Assets.Scripts.DressUp
 
 			clothItemsCanvasGroup.gameObject.SetActive(true);
 			clothItemsCanvasGroup.alpha = 1;
-			RefreshItemsView((int)current_category_id);
+			RefreshItemsView(current_category_id);
 			ZoomOut();
 		}
 
@@ -787,7 +787,7 @@ namespace Assets.Scripts.DressUp
 			arrowLeft.enabled = true;
 			AudioManager.SharedInstance.PlayButtonClickedSound();
 			current_category_index = index;
-			current_category_id = (int)categoriesAll.payload.clothes[index].id;
+			current_category_id = categoriesAll.payload.clothes[index].id;
 			current_category_type = CAT_TYPE_CLOTH;
 
 			headerText.text = LocalizationManager.SharedInstance.GetValueForKey(categoriesAll.payload.clothes[index].name);
@@ -796,7 +796,7 @@ namespace Assets.Scripts.DressUp
 
 			clothItemsCanvasGroup.gameObject.SetActive(true);
 			clothItemsCanvasGroup.alpha = 1;
-			RefreshItemsView((int)current_category_id);
+			RefreshItemsView(current_category_id);
 			ZoomOut();
         }
 
