@@ -453,8 +453,6 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
         LoadingPanel.instance.EnableDisableObject(false);
         if (!success)
         {
-            // The first argument to Response_ErrorRetry is passed as 1 in every call in this
-            // document.
             GameManager.instance.Response_ErrorRetry(1, this.LoadDressUpImages);
             return;
         }

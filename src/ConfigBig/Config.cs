@@ -846,10 +846,6 @@ namespace ConfigBig
     public Interstitials2 interstitials;
   }
 
-  /// <summary>
-  /// native is typed Native, which is declared further down; declaration order inside a C# file
-  /// does not matter.
-  /// </summary>
   [Serializable]
   public class Admob
   {
